@@ -1,0 +1,312 @@
+using System;
+using System.Threading;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+
+namespace ZaldeZa.RTP
+{
+    public partial class Transporter : IDisposable
+    {
+        public unsafe delegate void DataArrivedEventHander(byte *data, int length);
+        private unsafe EventSession *sess;
+        private int maxpayloadsize,port;
+        private bool paused;
+        private byte track;
+        private UInt32 timestamp,timestamph;
+        private UInt16 number;
+        private bool disposed;
+        private AutoResetEvent stoped;
+        private Thread wk;
+        private int old;
+        private int currentseq;
+        public ZaldeZa.Media.Buffer Frame;
+        public event DataArrivedEventHander DataArrived;
+
+        protected unsafe void raise_DataArrived(byte* value0, int value1)
+        {
+            DataArrivedEventHander eh = DataArrived;
+            if (eh != null)
+                eh(value0, value1);
+        }
+        
+        private unsafe void ReceivePackets()
+	    {
+            RTPPacket *pack;
+            ZaldeZa.Media.Buffer frame;
+            byte *ptr;
+            int nb;
+            bool discr=true;
+            bool nysp=false;
+            int nseq=0;
+            UInt16 oseq=0;
+            UInt16 seq;
+            UInt16 i=0;
+            bool marker=false;
+            nb=0;
+            while(!disposed)
+            {
+                try
+                {
+                    ZaldeZa.RTP.NativeMethods.WaitForData(sess);
+                    if (disposed) break;
+                    ZaldeZa.RTP.NativeMethods.BeginDataAccess((RTPSession*)sess);
+                    bool hasdata=ZaldeZa.RTP.NativeMethods.GotoFirstSourceWithData((RTPSession*)sess);
+                    ZaldeZa.RTP.NativeMethods.EndDataAccess((RTPSession*)sess);
+                    if(hasdata)
+                    {
+                        while(true)
+                        {
+                            ZaldeZa.RTP.NativeMethods.BeginDataAccess((RTPSession*)sess);
+                            pack=ZaldeZa.RTP.NativeMethods.GetNextPacket((RTPSession*)sess);
+                            bool npack=(pack==null?false:true);
+                            ZaldeZa.RTP.NativeMethods.EndDataAccess((RTPSession*)sess);
+                            if(npack)
+                            {
+                                    if(!paused)
+                                    {
+                                        UInt32 pl=(UInt32)pack->payloadlength;
+                                        int t=(int)pl;
+                                        marker=ZaldeZa.RTP.NativeMethods.HasMarker(pack);
+                                        Track=ZaldeZa.RTP.NativeMethods.GetPayloadType(pack);
+                                        Timestamp=ZaldeZa.RTP.NativeMethods.GetTimestamp(pack);
+                                        seq=ZaldeZa.RTP.NativeMethods.GetSequenceNumber(pack);
+                                        ptr = ZaldeZa.RTP.NativeMethods.GetPayloadData(pack);
+                                        if (t < 1)
+                                        {
+                                            discr = true;
+                                            Frame.Length = 0;
+                                            nb = 0;
+                                        }
+                                        else
+                                        switch((byte)(*ptr&0x1f))
+                                        {
+                                            case 28://FU-A
+                                            case 29://FU-B
+                                                currentseq=seq;
+                                                if (t < 2)
+                                                {
+                                                    discr = true;
+                                                    Frame.Length = 0;
+                                                    nb = 0;
+                                                    break;
+                                                }
+                                                ptr+=2;
+                                                t-=2;
+                                                if((( * (ptr-1))&0xe0)==0x80)
+                                                {
+                                                    nseq = 0;
+                                                    oseq = (ushort)(seq - 1);
+                                                    discr = false;
+                                                    Frame.Length = 0;
+                                                    nb = 0;
+
+                                                    frame = Frame;
+                                                    frame.Length++;
+                                                    nb=1;
+                                                    *((sbyte*)Frame.Data) = (sbyte)( ( (*(ptr-2))^(*(ptr-1)))&0x1f^(*(ptr-2)));
+                                                }
+                                                oseq = (ushort)(oseq + 1);
+                                                if (oseq != seq)
+                                                {
+                                                    discr = true;
+                                                    Frame.Length = 0;
+                                                    nb = 0;
+                                                }
+                                                nseq++;
+                                                if(((( * (ptr-1))&0xe0)==0x40))
+                                                nysp=(!discr); 
+                                                break;
+                                            default:
+                                                nseq = 1;
+                                                discr = false;
+                                                Frame.Length = 0;
+                                                nb = 0;
+                                                nysp = true;
+                                            break;
+                                        }
+                                        if(!discr)
+                                        {
+                                            frame = Frame;
+                                            frame.Length += t;
+                                            frame.Write(nb,ptr, t);
+                                            nb += t;
+                                        }
+                                    }//!paused End
+                                    ZaldeZa.RTP.NativeMethods.DeletePacket((RTPSession*)sess, pack);
+                                    if(nysp)
+                                    {
+                                        seq = i++;
+                                        number=seq;
+                                        frame = Frame;
+                                        raise_DataArrived(frame.Data, frame.Length);
+                                        nysp = false;
+                                    }
+                            }else
+                            {
+                                ZaldeZa.RTP.NativeMethods.BeginDataAccess((RTPSession*)sess);
+                                bool ret=ZaldeZa.RTP.NativeMethods.GotoNextSourceWithData((RTPSession*)sess);
+                                ZaldeZa.RTP.NativeMethods.EndDataAccess((RTPSession*)sess);
+                                if(!ret)
+                                    break;
+                            }
+                        }
+                   }
+                }catch(Exception e)
+                {
+				    Debug.WriteLine(e.Message);
+		        }
+            }//while
+            stoped.Set();
+       }
+        public unsafe Transporter(int port, double timestamp_unit, [MarshalAs(UnmanagedType.U1)] bool receivedata)
+        {
+            currentseq = 0;
+            EventSession *s, p = (EventSession *) ZaldeZa.RTP.NativeMethods.@new(34016);
+            bool ok=false;
+            try{
+                if(p!=null)
+                {
+                    this.port=port;
+                    s = ZaldeZa.RTP.NativeMethods.CreateEventSession(p, port, timestamp_unit);
+                    ok=true;
+                }else
+                {
+                    s=null;
+                    ok=true;
+                }
+            }finally{
+                if(!ok)
+                ZaldeZa.RTP.NativeMethods.delete(p);
+            }
+            sess=s;
+            paused=true;
+            maxpayloadsize=1024;
+            ZaldeZa.RTP.NativeMethods.SetMaximumPacketSize((RTPSession*)s, 1044);
+            
+            Frame = new ZaldeZa.Media.Buffer();
+            old = 0; 
+            if (receivedata)
+            {
+                Frame.Preserve = true;
+                wk = new Thread(new ThreadStart(this.ReceivePackets));
+                stoped = new AutoResetEvent(false);
+                wk.Start();
+            }
+        }
+       ~Transporter()
+        {
+            Close();
+        }
+        public string Name
+        {
+            get { return wk.Name; }
+            set { wk.Name = value; }
+        }
+        public int Port
+        {
+            get { return port; }
+        }
+        public bool Paused
+        {
+            get { return paused; }
+            set { paused = value; }
+        }
+        public unsafe int MaxPayloadSize
+        {
+            get { return maxpayloadsize; }
+            set {
+                maxpayloadsize = value;
+                ZaldeZa.RTP.NativeMethods.SetMaximumPacketSize((RTPSession*)sess, (uint)(value+20)); }
+        }
+        public byte Track
+        {
+            get { return track; }
+            set { track = value; }
+        }
+        public UInt32 Timestamp
+        {
+            get { return timestamp; }
+            set { timestamp = value; }
+        }
+
+        public UInt16 Number
+        {
+            get { return number; }
+            set { number = value; }
+        }
+        public void SetOld()
+        {
+            old = 0;
+        }
+        public unsafe int SendPacket()
+        {
+            byte *ptr;
+            byte b1;
+            int t, i, n, m, j, pl;
+            UInt32 ts;
+            int nb;
+            byte b2;
+            ZaldeZa.Media.Buffer frame = Frame;
+            nb = frame.Length;
+            ptr = frame.Data;
+
+            ZaldeZa.RTP.NativeMethods.clock();
+            if (old == 0)
+            {
+                old = (int)ZaldeZa.RTP.NativeMethods.clock();
+                timestamp = 0;
+            }
+            else
+            {
+                timestamp = (UInt32)((ZaldeZa.RTP.NativeMethods.clock() - old) * 90);
+                old = (int)ZaldeZa.RTP.NativeMethods.clock();
+            }
+            if (nb > maxpayloadsize)
+            {
+                Frame.Front = 2;
+                ptr += 1;
+                nb--;
+                b1 = *(ptr - 1);
+                b2 = (byte)((b1 & 0xe0) | 28);
+                b1 = (byte)(b1 & 0x1f);
+                m = maxpayloadsize - 2;
+                n = nb / m;
+                j = nb % m + 2;
+                if (j == 2)
+                {
+                    n--;
+                    j = m;
+                }
+                for (i = 0; i <= n; i++)
+                {
+                    ptr -= 2;
+                    *ptr = b2;
+                    t = (i == 0 ? 128 : (i == n ? 64 : 0));
+                    *(sbyte*)(ptr + 1) = (sbyte)(b1 | t);
+                    ts = (UInt32)(i == n ? timestamp : 0);
+                    pl = (i == n ? j : (maxpayloadsize));
+                    ZaldeZa.RTP.NativeMethods.SendPacket((RTPSession*)sess, ptr, (uint)pl, track, i == n, ts);
+                    ptr += maxpayloadsize;
+                }
+                return n + 1;
+            }
+            else
+            {
+                ZaldeZa.RTP.NativeMethods.SendPacket((RTPSession*)sess, ptr, (uint)nb, track, true, timestamp);
+                return 1;
+            }
+        }
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+                Close();
+            else
+                Close();
+        }
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}
