@@ -37,6 +37,15 @@ namespace DongleUpgrade
         private DownloadCompletedEventArgs args;
 
       
+        /// <summary>
+        /// The ADB interface (PID 0x10) is checked on MI 1 without the reinstall hint; the loader
+        /// interface on MI 0 with it.
+        /// </summary>
+        public DgDriver(uint vid, uint pid, System.Windows.Threading.Dispatcher dispatcher)
+            : this(vid, pid, pid == 0x10 ? 1u : 0u, pid != 0x10, dispatcher)
+        {
+        }
+
         public DgDriver(uint vid,uint pid,uint mi,bool notify,System.Windows.Threading.Dispatcher dispatcher)
         {
             
@@ -243,8 +252,8 @@ namespace DongleUpgrade
                 fileDownload = new FileDownload();
             }
             fileDownload.DownloadAsync(viewcontrol.Driver_Url, file,
-                new DowloadProgressReportHandler(this.DowloadProgressReportHandler),
-                new DownloadCompletedHandler(this.DownloadCompletedHandler));
+                new FileDownload.DowloadProgressReportHandler(this.DowloadProgressReportHandler),
+                new FileDownload.DownloadCompletedHandler(this.DownloadCompletedHandler));
         }
 
 

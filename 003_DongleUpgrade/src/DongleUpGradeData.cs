@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using static DgUpgradeApi.DgUpgradeApi;
 
 namespace DongleUpgrade
 {

@@ -2,9 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using XRXVideoLibrary;
 using System.Drawing.Imaging;
-using USBClass;
 namespace DongleUpgrade
 {
     /// <summary>

@@ -1,16 +1,11 @@
 using System.Windows;
 using System.Windows.Controls;
-using USBClass;
-using Norrotor.Request;
-using Norrotor;
 using System.Security.Policy;
 using System.Management;
 using log4net;
 using Newtonsoft.Json;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Windows.Threading;
-using Norrotor.Model;
-using Norrotor.Service;
 using System.Windows.Forms;
 
 namespace DongleUpgrade

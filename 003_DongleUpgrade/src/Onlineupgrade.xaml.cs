@@ -3,18 +3,12 @@ using System.Windows.Controls;
 using System.Windows.Media.Effects;
 using System.Windows.Media.Animation;
 using System.Drawing.Imaging;
-using XRXVideoLibrary;
-using USBClass;
 using Newtonsoft.Json;
 using ICSharpCode.SharpZipLib.Zip;
-using Norrotor.Request;
-using Norrotor.Service;
-using Norrotor.Model;
 using log4net;
 using System.Management;
 using System.Web;
 using System.Windows.Threading;
-using Norrotor;
 using ICSharpCode.SharpZipLib;
 using System.Windows.Forms;
 

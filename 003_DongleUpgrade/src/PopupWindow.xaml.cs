@@ -1,4 +1,3 @@
-using DongleUpgrade.Common;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using DongleUpgrade.Common;
 using System.Windows.Media.Imaging;
 using System.Timers;
 namespace DongleUpgrade

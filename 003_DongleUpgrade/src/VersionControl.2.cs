@@ -31,50 +31,8 @@ namespace DongleUpgrade
     /// Holds update settings from SysSet.ini and the server reply, plus helpers for download paths,
     /// network checks, tadb commands and prompts.
     /// </summary>
-    public class VersionControl : INotifyPropertyChanged
+    public partial class VersionControl : INotifyPropertyChanged
     {
-        #region 日志类
-        private static log4net.ILog LOG = log4net.LogManager.GetLogger(typeof(VersionControl));
-        #endregion
-
-        #region 字段
-        public const string DevieConnectState   = "请检测天赐棒是否连接正常!";
-        public const string DownloadMsg         = "正在下载安装包...";
-        public const string GetDeviceInfo       = "shell test_client -system";
-        public const string GetMacMsg           = "shell cat /sys/class/net/wlan0/address";
-        public const string MaskroomMsg         = "用尖锐物品插入天赐棒USB口旁边的小\r\n孔不放，同时将天赐棒插入PC升级!";
-        public const string MoreDevicesMsg      = "亲,请暂时断开其它andorid设备,\r\n确保dongle可以正常升级!";
-        public const string ConnectErrorMsg     = "很遗憾，设备连接失败，请拔插设备\r\n重新连接!";
-        public const string NotFindImg          = "未检测到升级包";    
-        public const string ImgError            = "升级包加载失败,请选择正确的升级包!";
-        public const string LastVersion         = "天赐棒系统版本为最新版本，无\r\n需升级!";
-        public const string UpGradeFailed       = "很遗憾，升级失败，请拔插设备\r\n重新升级!";
-        public const string UpGradeSuccess      = "恭喜您，升级成功!";
-        public const string RbootLoaderMsg      = "shell reboot loader";
-        public const string SwitchStateMsg      = "天赐棒处于运行状态，正在切换为升级模式,请稍等!";
-        /// <summary>
-        /// Compared against the first output line of tadb, which Execute returns; ErrorMore is the
-        /// leading text of MoreDevicesError.
-        /// </summary>
-        public const string ErrorMore           = "error: more";
-        public const string MoreDevicesError    = "error: more than one device and emulator";
-        public const string NotFindDeivce       = "error: device not found";
-        public const string OffLineError        = "error: device offline";
-        public const string OffLineErrorMsg     = "您的天赐棒已离线，请尝试插拔天赐棒\r\n重新连接!";
-        public const string deviceerror = "/system/bin/sh: test_client: not found";
-        public const string devicenofound="- exec '/system/bin/sh' failed: No such file or directory (2) -\r\r\nusing port=5555\r\r\n";
-
-
-        // 错误码
-        public const int  MscError = 0x28;
-
-        /// <summary>
-        /// Length of a MAC in the form of six two-digit hex groups joined by five colons (12 + 5 =
-        /// 17).
-        /// </summary>
-        public const int  MacLength = 17;
-        #endregion
-
         #region 属性
         /// <summary>
         /// 显示的版本号
@@ -95,23 +53,6 @@ namespace DongleUpgrade
         /// 升级包所属方
         /// </summary>
         public string Package_Owner { get; set; }
-
-        public Dispatcher mDispatcher { get; set; }
-
-        /// <summary>
-        /// Only this constructor sets mDispatcher, and PromptMessage needs it.
-        /// </summary>
-        public VersionControl(Dispatcher dispatcher)
-        {
-            mDispatcher = dispatcher;
-        }
-
-        /// <summary>
-        /// mDispatcher stays null here, so PromptMessage cannot be used on such an instance.
-        /// </summary>
-        public VersionControl()
-        {
-        }
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -257,18 +198,6 @@ namespace DongleUpgrade
         }
 
         /// <summary>
-        /// 拼接访问参数，这些参数为http请求附带的参数
-        /// </summary>
-        public static string BuildParams(string model, string chip, string dev_owner, string system_version)
-        {
-            // Values are inserted without escaping, so a quote or backslash in any of them would
-            // break the JSON. For example, ("m1","c1","o1","v1") gives
-            // {"chip":"c1","dev_owner":"o1","model":"m1","system_version":"v1"}.
-            string paramet = "{\"chip\":\"" + chip + "\",\"dev_owner\":\"" + dev_owner + "\",\"model\":\"" + model + "\",\"system_version\":\"" + system_version + "\"}";
-            return paramet;
-        }
-
-        /// <summary>
         /// 通过url获取升級包的固件版本号
         /// </summary>
         /// <param name="url"></param>
@@ -321,25 +250,6 @@ namespace DongleUpgrade
         }
 
         /// <summary>
-        /// 删除文件
-        /// </summary>
-        public void DeleteFile(string config_ini, string img_tmppath, string img_path)
-        {
-            if (File.Exists(config_ini))
-            {
-                File.Delete(config_ini);
-            }
-            if (File.Exists(img_tmppath))
-            {
-                File.Delete(img_tmppath);
-            }
-            if (File.Exists(img_path))
-            {
-                File.Delete(img_path);
-            }
-        }
-
-        /// <summary>
         /// 初始化指定文件
         /// </summary>
         /// <param name="m_ndownload"></param>
@@ -374,93 +284,6 @@ namespace DongleUpgrade
             m_ndownload.strVerFileName = Environment.CurrentDirectory + @"\Ini\" + "SysSet.ini";
         }
 
-        /// <summary>
-        /// 连接百度检查网络是否连通
-        /// </summary>
-        /// <returns></returns>
-        public bool IsConnectInternet()
-        {
-            try
-            {
-                // Reaching port 80 counts as online. DNS or connect failures throw and are
-                // reported as false. The call blocks until the connection succeeds or fails.
-                TcpClient client = new TcpClient("baidu.com", 80);
-                client.Close();
-                return true;
-            }
-            catch (Exception ex)
-            {
-                LOG.Error("Fialed to connect the network", ex);
-                return false;
-            }
-        }
-
-        /// <summary>
-        /// 执行adb命令,返回执行信息
-        /// </summary>
-        /// <param name="dosCommand"></param>
-        /// <returns></returns>
-        public string Execute(string dosCommand)
-        {
-            string re = null;
-            // Returns null for a null or empty command, when the process does not start, or when
-            // an exception is logged.
-            if ((dosCommand != null) && (dosCommand != ""))
-            {
-                string fileName = System.Windows.Forms.Application.StartupPath + "\\tadb\\tadb.exe";
-                Process process = new Process();
-                ProcessStartInfo startInfo = new ProcessStartInfo();//让程序暗中(在后台)执行，用户看不到程序执行过程
-                startInfo.FileName = fileName;
-                startInfo.Arguments = dosCommand;
-                startInfo.UseShellExecute = false;
-                startInfo.RedirectStandardInput = false;
-                // Only standard output is redirected, and only its first line is returned.
-                // Anything on standard error is not captured.
-                startInfo.RedirectStandardOutput = true;
-                startInfo.CreateNoWindow = true;
-                process.StartInfo = startInfo;
-                try
-                {
-                    if (process.Start())
-                    {
-                        re = process.StandardOutput.ReadLine();
-                        // The call does not return until tadb exits, so a command that never ends
-                        // blocks the caller.
-                        process.WaitForExit();  //阻塞 程序直到执行完毕
-                    }
-                }
-                catch (Exception exp)
-                {
-                    LOG.Error("Fialed to get the infomation", exp);
-                }
-                finally
-                {
-                    // Close runs even after a failed start so the Process handle is released.
-                    if (process != null)
-                        process.Close();
-                }
-            }
-            return re;
-        }
-
-        /// <summary>
-        /// 提示框,自动消失,不需要用户点击
-        /// </summary>
-        public bool PromptMessage(string message, uint fontsize, int line)
-        {
-            // The dialog is only queued on the UI thread, so this method does not wait for it to
-            // close. Call it from a worker thread. On the UI thread the sleep below runs first,
-            // and the prompt only appears after it.
-            mDispatcher.BeginInvoke(new Action(() =>
-            {
-                PromptBox promptbox = new PromptBox();
-                promptbox.ShowDialog("提示", message, fontsize, line);
-            }), new object[] { });
-            // Holds the caller for two seconds so the message can be read before work continues.
-            // The result is always true.
-            System.Threading.Thread.Sleep(2000); 
-            return true;
-        }
         #endregion
     }
 }

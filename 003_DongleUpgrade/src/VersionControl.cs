@@ -14,7 +14,7 @@ using System.Windows.Threading;
 
 namespace DongleUpgrade
 {
-    public class VersionControl
+    public partial class VersionControl
     {
         private static log4net.ILog LOG = log4net.LogManager.GetLogger(typeof(VersionControl));
 

@@ -6,6 +6,8 @@ using System.Windows.Forms;
 
 namespace DongleUpgrade
 {
+    using DgUpgradeApi = global::DgUpgradeApi.DgUpgradeApi;
+
     public class ViewControl
     {
         public string Driver_Url
