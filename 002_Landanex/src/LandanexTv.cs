@@ -54,6 +54,10 @@ namespace Landanex
 
         public void Control(string ctrl)
         {
+            var sender = TvCommandSender.GetInstance();
+            sender.IP = IP;
+            sender.WinXinType = "TV";
+            sender.AddCommand(ctrl);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Landanex.Scan
     /// </summary>
     public class TvScan : IScan
     {
-        public const string SCAN_URL = "http://devices.example/Framework/tvos/index.php?_r=res/deService/getDevices&callback=hello";
+        public static string SCAN_URL = "http://devices.example/Framework/tvos/index.php?_r=res/deService/getDevices&callback=hello";
         public const string TV_ONLINE_URL = "http://{0}:9898/?callback=jsonpCheckCallback&ip={0}";
         public const string DONGLE_ONLINE_URL = "http://{0}/cgi-bin/weixin.cgi?callback=jsonpCheckCallback&ip={0}";
 
