@@ -16,13 +16,23 @@ namespace ZaldeZa.Media
         {
             get { return (byte*)(data + front); }
         }
-        public int Capacity
+        public unsafe int Capacity
         {
             get { return capacity; }
+            set
+            {
+                byte* grown = (byte*)ZaldeZa.RTP.NativeMethods.Allocate((uint)value);
+                if (preserve)
+                    System.Buffer.MemoryCopy(data, grown, value, Math.Min(capacity, value));
+                ZaldeZa.RTP.NativeMethods.Free(data);
+                data = grown;
+                capacity = value;
+            }
         }
         public int Front
         {
             get { return front; }
+            set { front = value; }
         }
         public int Length
         {
@@ -57,6 +67,10 @@ namespace ZaldeZa.Media
             this.preserve = false;
             this.data = (byte*)ZaldeZa.RTP.NativeMethods.Allocate((uint)this.capacity);
             this.disposed = false;
+        }
+        public unsafe void Write(int offset, byte* source, int count)
+        {
+            System.Buffer.MemoryCopy(source, Data + offset, capacity - front - offset, count);
         }
         public unsafe void Close()
         {

@@ -275,7 +275,7 @@ namespace ZaldeZa.RTP
                 if (j == 2)
                 {
                     n--;
-                    j = m;
+                    j = maxpayloadsize;
                 }
                 for (i = 0; i <= n; i++)
                 {
@@ -295,6 +295,27 @@ namespace ZaldeZa.RTP
                 ZaldeZa.RTP.NativeMethods.SendPacket((RTPSession*)sess, ptr, (uint)nb, track, true, timestamp);
                 return 1;
             }
+        }
+        /// <summary>
+        /// Sends go to each peer added here.
+        /// </summary>
+        public unsafe void AddDestination(string ip, int port)
+        {
+            ZaldeZa.RTP.NativeMethods.AddDestination((RTPSession*)sess, ip, port);
+        }
+        /// <summary>
+        /// Ends the receive thread, destroys the session and frees Frame; a second call does nothing.
+        /// </summary>
+        public unsafe void Close()
+        {
+            if (disposed)
+                return;
+            disposed = true;
+            ZaldeZa.RTP.NativeMethods.delete(sess);
+            if (wk != null)
+                stoped.WaitOne();
+            sess = null;
+            Frame.Close();
         }
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
