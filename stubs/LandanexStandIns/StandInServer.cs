@@ -67,24 +67,33 @@ namespace Landanex.StandIns
                 {
                     return;
                 }
-                var raw = context.Request.RawUrl;
-                var at = raw.IndexOf('?');
-                var query = HttpUtility.ParseQueryString(at < 0 ? "" : raw.Substring(at + 1));
-                var body = Answer(context.Request.Url.AbsolutePath, query, out var log);
-                if (log != null)
+                try
                 {
-                    Console.WriteLine(log);
-                    lock (received)
+                    var raw = context.Request.RawUrl;
+                    var at = raw.IndexOf('?');
+                    var query = HttpUtility.ParseQueryString(at < 0 ? "" : raw.Substring(at + 1));
+                    var body = Answer(context.Request.Url.AbsolutePath, query, out var log);
+                    if (log != null)
                     {
-                        received.Add(log);
-                        Monitor.PulseAll(received);
+                        Console.WriteLine(log);
+                        lock (received)
+                        {
+                            received.Add(log);
+                            Monitor.PulseAll(received);
+                        }
                     }
+                    context.Response.StatusCode = body == null ? 404 : 200;
+                    var bytes = Encoding.UTF8.GetBytes(body ?? "");
+                    context.Response.ContentType = "application/javascript; charset=utf-8";
+                    // No connection outlives one answer, so none is left open when the server closes.
+                    context.Response.KeepAlive = false;
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    context.Response.Close();
                 }
-                context.Response.StatusCode = body == null ? 404 : 200;
-                var bytes = Encoding.UTF8.GetBytes(body ?? "");
-                context.Response.ContentType = "application/javascript; charset=utf-8";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
+                catch (Exception)
+                {
+                    // The caller gave up waiting; the next request is served all the same.
+                }
             }
         }
 
