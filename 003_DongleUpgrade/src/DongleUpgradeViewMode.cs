@@ -35,7 +35,7 @@ namespace DongleUpgrade
             mPanel.Cancel.Click += (sender, e) => mControl.DownloadThreadInterrupt();
             mPanel.SearchImg.Click += (sender, e) => mViewControl.SearchImage(mPanel.imagepath, mData.UpGradeStatu.status);
             mPanel.LocalUpGrade.Click += LocalUpGrade_Click;
-            mPanel.LoaderUpGrade.LoaderUpGrade.Click += (sender, e) => mControl.LoaderUpGrade(false);
+            mPanel.LoaderUpGrade.UpGrade.Click += (sender, e) => mControl.LoaderUpGrade(false);
         }
 
         public void Initialize()

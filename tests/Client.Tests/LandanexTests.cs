@@ -52,7 +52,7 @@ namespace Client.Tests
             foreach (var (press, key) in presses)
             {
                 press();
-                Assert.True(tv.WaitFor(line => line == "TV key " + key) != null, key + " / " + string.Join(",", tv.Received));
+                Assert.NotNull(tv.WaitFor(line => line == "TV key " + key));
             }
         }
 
