@@ -40,6 +40,7 @@ namespace ZaldeZa.RTP
             public Socket Socket;
             public readonly List<EndPoint> Destinations = new List<EndPoint>();
             public readonly Queue<byte[]> Received = new Queue<byte[]>();
+            public readonly byte[] Datagram = new byte[65536];
             public uint MaximumPacketSize = 1400;
             public ushort Sequence;
             public uint Timestamp;
@@ -182,7 +183,7 @@ namespace ZaldeZa.RTP
         public static bool GotoFirstSourceWithData(RTPSession* s)
         {
             Session session = Get(s);
-            var buffer = new byte[65536];
+            byte[] buffer = session.Datagram;
             while (session.Socket.Available > 0)
             {
                 int n = session.Socket.Receive(buffer);
