@@ -41,7 +41,12 @@ namespace Landanex
                     // Commands taken while IP is unset are dropped, not kept for later.
                     if (cmd != null && !string.IsNullOrEmpty(IP))
                     {
-                        SendCommand(IP, WinXinType, cmd);
+                        // A failed send drops that command only; the worker goes on to the next.
+                        try
+                        {
+                            SendCommand(IP, WinXinType, cmd);
+                        }
+                        catch (Exception) { }
                     }
                 }
             }

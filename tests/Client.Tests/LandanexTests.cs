@@ -74,6 +74,32 @@ namespace Client.Tests
             Assert.NotNull(dongle.WaitFor(line => line == "Dongle key home"));
         }
 
+        /// <summary>
+        /// A sender whose send of "fail" throws, as a network error would.
+        /// </summary>
+        private class FailingSender : AbsCommandSender
+        {
+            public readonly BlockingCollection<string> Sent = new BlockingCollection<string>();
+
+            protected override void SendCommand(string ip, string WinXinType, string cmd)
+            {
+                if (cmd == "fail")
+                    throw new System.Net.WebException("network down");
+                Sent.Add(cmd);
+            }
+        }
+
+        [Fact]
+        public void ACommandThatFailsToSendDoesNotStopTheOnesAfterIt()
+        {
+            var sender = new FailingSender { IP = dongleIp, WinXinType = "Dongle" };
+            sender.AddCommand("fail");
+            sender.AddCommand("ok");
+            string sent;
+            Assert.True(sender.Sent.TryTake(out sent, 5000));
+            Assert.Equal("ok", sent);
+        }
+
         [Fact]
         public void OnlyTheExactWordTvPicksTheTvEndpoint()
         {
