@@ -199,8 +199,9 @@ namespace ZaldeZa.RTP
         }
         public string Name
         {
-            get { return wk.Name; }
-            set { wk.Name = value; }
+            // A sending Transporter has no receive thread, so no name.
+            get { return wk == null ? null : wk.Name; }
+            set { if (wk != null) wk.Name = value; }
         }
         public int Port
         {
