@@ -27,7 +27,7 @@ namespace DongleUpgrade
                 }
                 return (int)ReadLength;
             }
-            set { Progress = value; }
+            set { ReadLength = value; }
         }
 
         public int Percentage
@@ -38,7 +38,7 @@ namespace DongleUpgrade
                 // Example: ReadLength 4096 of Length 16384 gives 25.
                 return (int)((double)ReadLength * 100 / Length);
             }
-            set { Percentage = value; }
+            set { ReadLength = Length * value / 100; }
         }
     }
 
@@ -134,6 +134,13 @@ namespace DongleUpgrade
 
                 if (response.StatusCode == HttpStatusCode.OK || response.StatusCode == HttpStatusCode.PartialContent)
                 {
+                    // A server that ignores the range answers OK with the whole file, which is
+                    // then written from the start.
+                    if (response.StatusCode == HttpStatusCode.OK)
+                    {
+                        offset = 0;
+                    }
+
                     //文件长度
                     progressArgs.Length = response.ContentLength + offset;
 
@@ -231,9 +238,8 @@ namespace DongleUpgrade
                 {
                     // A trial bind filters out addresses that cannot currently be used; those are
                     // skipped silently.
-                    UdpClient udpclient = new UdpClient();
-                    udpclient.Client.Bind(new IPEndPoint(addr, 0));
-                    udpclient.Close();
+                    using (UdpClient udpclient = new UdpClient())
+                        udpclient.Client.Bind(new IPEndPoint(addr, 0));
                     aviableIPS.Add(addr);
                 }
                 catch
@@ -296,6 +302,7 @@ namespace DongleUpgrade
                 catch
                 { }
             }
+            udpclient.Close();
             return availableIp;
         }
 

@@ -16,6 +16,7 @@ namespace Client.Tests
         private readonly string url = "http://127.0.0.1:" + Ports.FreeTcp() + "/update.img";
         private readonly FileInfo file = new FileInfo(Path.GetTempFileName());
         private string range;
+        private bool ignoreRange;
 
         public DongleUpgradeTests()
         {
@@ -25,7 +26,8 @@ namespace Client.Tests
         }
 
         /// <summary>
-        /// Serves the image, from the start of a "bytes=N-" range when one is asked for.
+        /// Serves the image, from the start of a "bytes=N-" range when one is asked for, unless
+        /// ignoreRange is set.
         /// </summary>
         private void Serve()
         {
@@ -35,8 +37,9 @@ namespace Client.Tests
                 {
                     var context = server.GetContext();
                     range = context.Request.Headers["Range"];
-                    int start = range == null ? 0 : int.Parse(range.Substring(6).TrimEnd('-'));
-                    context.Response.StatusCode = range == null ? 200 : 206;
+                    bool whole = range == null || ignoreRange;
+                    int start = whole ? 0 : int.Parse(range.Substring(6).TrimEnd('-'));
+                    context.Response.StatusCode = whole ? 200 : 206;
                     context.Response.ContentLength64 = image.Length - start;
                     context.Response.OutputStream.Write(image, start, image.Length - start);
                     context.Response.Close();
@@ -69,6 +72,22 @@ namespace Client.Tests
             Assert.All(progress, p => Assert.Equal(image.Length, p.length));
             Assert.True(progress.First().read > 20000 && progress.First().read <= 20000 + 8192);
             Assert.Equal(image.Length, progress.Last().read);
+        }
+
+        [Fact]
+        public void AResumeFromAServerThatIgnoresTheRangeWritesTheWholeBodyFromTheStart()
+        {
+            ignoreRange = true;
+            File.WriteAllBytes(file.FullName, image.Take(20000).ToArray());
+            long length = 0;
+            var download = new FileDownload();
+            download.DownloadProgressEvent += args => length = args.Length;
+
+            var result = download.Download(url, file, 20000);
+
+            Assert.True(result.Result, result.DownloadMsg);
+            Assert.Equal(image, File.ReadAllBytes(file.FullName));
+            Assert.Equal(image.Length, length);
         }
 
         [Fact]
