@@ -228,13 +228,14 @@ namespace DongleUpgrade
             startInfo = new ProcessStartInfo(DPInst_path, argument);
             process = Process.Start(startInfo);
             process.WaitForExit();
+            process.Close();
             Thread.Sleep(1500);
 
         }
 
         private FileInfo AppFile()
         {
-            string path = Environment.CurrentDirectory;
+            string path = System.Windows.Forms.Application.StartupPath;
             string filepath = path + "\\driver.zip";
             if (!Directory.Exists(path))
                 Directory.CreateDirectory(path);
@@ -308,6 +309,8 @@ namespace DongleUpgrade
                 {
                     pa = mObject["AddressWidth"].ToString();
                 }
+                mObjectCollection.Dispose();
+                mSearcher.Dispose();
                 return int.Parse(pa);
             }
             catch (Exception ignored)

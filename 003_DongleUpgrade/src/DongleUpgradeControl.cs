@@ -238,6 +238,7 @@ namespace DongleUpgrade
             }
             Monitor.Exit(obj);
             mData.UpGradeStatu.status = DgUpgradeApi.DgUpgradeApi.ENUM_UPGRADE_STAUE.THREAD_SWITCHRUNNING;
+            int tries = 0;
             while (true)
             {
                 string mac = pVersionControl.Execute("shell reboot loader");
@@ -249,6 +250,11 @@ namespace DongleUpgrade
                 if (1 == nDevNum && !bMaskromMode)
                 {
                     break;
+                }
+                // A stick that is not back as one loader device after 30 tries is given up on.
+                if (++tries == 30)
+                {
+                    return false;
                 }
                 Thread.Sleep(1000);
             }
@@ -356,6 +362,7 @@ namespace DongleUpgrade
             }
             catch (Exception)
             {
+                e.Result = 2;
             }
         }
 
@@ -435,7 +442,7 @@ namespace DongleUpgrade
                 }
                 return false;
             }
-            return false;
+            return true;
         }
 
         public bool Loader_GetVersionInfo()
@@ -558,7 +565,7 @@ namespace DongleUpgrade
             if (args == null || args.Result)
             {
                 VersionControl.Save(pVerInfo);
-                string text = Environment.CurrentDirectory + "\\Img\\";
+                string text = System.Windows.Forms.Application.StartupPath + "\\Img\\";
                 if (Directory.Exists(text))
                 {
                     OnLine_DongleUpgrade(text + "update.img");
@@ -586,7 +593,7 @@ namespace DongleUpgrade
 
         private FileInfo AppFile(string name)
         {
-            string text = Environment.CurrentDirectory + "\\Img\\";
+            string text = System.Windows.Forms.Application.StartupPath + "\\Img\\";
             string text2 = text + name;
             if (!Directory.Exists(text))
             {

@@ -64,7 +64,7 @@ namespace DongleUpgrade
             {
                 features_i = value;
                 if (null != PropertyChanged)
-                    PropertyChanged(this, new PropertyChangedEventArgs("features_i"));
+                    PropertyChanged(this, new PropertyChangedEventArgs("Features_I"));
             }
         }
 
@@ -76,7 +76,7 @@ namespace DongleUpgrade
             {
                 features_ii = value;
                 if (null != PropertyChanged)
-                    PropertyChanged(this, new PropertyChangedEventArgs("features_ii"));
+                    PropertyChanged(this, new PropertyChangedEventArgs("Features_II"));
             }
         }
 
@@ -88,7 +88,7 @@ namespace DongleUpgrade
             {
                 features_iii = value;
                 if (null != PropertyChanged)
-                    PropertyChanged(this, new PropertyChangedEventArgs("features_iii"));
+                    PropertyChanged(this, new PropertyChangedEventArgs("Features_III"));
             }
         }
 
@@ -100,7 +100,7 @@ namespace DongleUpgrade
             {
                 features_iv = value;
                 if (null != PropertyChanged)
-                    PropertyChanged(this, new PropertyChangedEventArgs("features_iv"));
+                    PropertyChanged(this, new PropertyChangedEventArgs("Features_IV"));
             }
         }
 
@@ -175,7 +175,7 @@ namespace DongleUpgrade
             uint build = dwFwVer & 0xffff;
 
             // Major always gets a single leading "0". Minor is padded to three digits when it is
-            // below 10 and otherwise prefixed with "0".
+            // below 10 and otherwise prefixed with "0"; a build below 100 is padded to three digits.
             strVer = "0" + Convert.ToString(major, 10) + '.';
             if (minor < 10)
             {
@@ -188,7 +188,7 @@ namespace DongleUpgrade
 
             if (build < 100)
             {
-                strVer = strVer + "0" + build + '.';
+                strVer = strVer + build.ToString("000");
             }
             else
             {
@@ -211,9 +211,9 @@ namespace DongleUpgrade
             try
             {
                 request = (HttpWebRequest)WebRequest.Create(url);
+                request.Timeout = 1000;
                 response = (HttpWebResponse)request.GetResponse();
                 reader = new StreamReader(response.GetResponseStream());
-                request.Timeout = 1000;
                 string html = reader.ReadToEnd();
                 // A body of exactly two characters counts as "no package". Any other length is
                 // parsed.
@@ -279,9 +279,9 @@ namespace DongleUpgrade
                 Directory.CreateDirectory(System.Windows.Forms.Application.StartupPath + @"\Image");
             }
             // FileName is appended directly, so it must begin with a path separator.
-            m_ndownload.strFileName = Environment.CurrentDirectory + FileName;
-            m_ndownload.strtmpFileName = Environment.CurrentDirectory + @"\Image\" + "update.tmp";
-            m_ndownload.strVerFileName = Environment.CurrentDirectory + @"\Ini\" + "SysSet.ini";
+            m_ndownload.strFileName = System.Windows.Forms.Application.StartupPath + FileName;
+            m_ndownload.strtmpFileName = System.Windows.Forms.Application.StartupPath + @"\Image\" + "update.tmp";
+            m_ndownload.strVerFileName = System.Windows.Forms.Application.StartupPath + @"\Ini\" + "SysSet.ini";
         }
 
         #endregion

@@ -172,11 +172,19 @@ namespace DongleUpgrade
             {
                 if (urlJson != "Error")
                 {
-                    JArray joSerializer = (JArray)JsonConvert.DeserializeObject('[' + urlJson + ']');
-                    pVerInfo.Final_Version = joSerializer[0]["final_version"].ToString();
-                    pVerInfo.Download_Url = joSerializer[0]["download_url"].ToString();
-                    pVerInfo.Filesize = joSerializer[0]["filesize"].ToString();
-                    pVerInfo.VersionMsg = joSerializer[0]["desc"].ToString();
+                    // A page that is not JSON, or lacks a key, counts as no version.
+                    try
+                    {
+                        JArray joSerializer = (JArray)JsonConvert.DeserializeObject('[' + urlJson + ']');
+                        pVerInfo.Final_Version = joSerializer[0]["final_version"].ToString();
+                        pVerInfo.Download_Url = joSerializer[0]["download_url"].ToString();
+                        pVerInfo.Filesize = joSerializer[0]["filesize"].ToString();
+                        pVerInfo.VersionMsg = joSerializer[0]["desc"].ToString();
+                    }
+                    catch (Exception)
+                    {
+                        pVerInfo.Final_Version = "无法获取版本号";
+                    }
                 }
                 else
                 {
@@ -214,10 +222,18 @@ namespace DongleUpgrade
             {
                 if (urlJson != "Error")
                 {
-                    JArray joSerializer = (JArray)JsonConvert.DeserializeObject('[' + urlJson + ']');
-                    pVerInfo.Final_Version = joSerializer[0]["final_version"].ToString();
-                    pVerInfo.Download_Url = joSerializer[0]["download_url"].ToString();
-                    pVerInfo.Filesize = joSerializer[0]["filesize"].ToString();
+                    // A page that is not JSON, or lacks a key, counts as no version.
+                    try
+                    {
+                        JArray joSerializer = (JArray)JsonConvert.DeserializeObject('[' + urlJson + ']');
+                        pVerInfo.Final_Version = joSerializer[0]["final_version"].ToString();
+                        pVerInfo.Download_Url = joSerializer[0]["download_url"].ToString();
+                        pVerInfo.Filesize = joSerializer[0]["filesize"].ToString();
+                    }
+                    catch (Exception)
+                    {
+                        pVerInfo.Final_Version = "无法获取版本号";
+                    }
                 }
                 else
                 {
@@ -318,6 +334,9 @@ namespace DongleUpgrade
                     if (p.Start())//开始进程
                     {
                         output = p.StandardOutput.ReadLine();
+                        // The rest is read off too, so a long answer cannot fill the pipe and
+                        // hold the command up.
+                        p.StandardOutput.ReadToEnd();
                         p.WaitForExit();
                     }
                 }
