@@ -31,7 +31,7 @@ namespace DongleUpgrade
         /// call; nArrayLen tells the native side how many slots are available.
         /// </summary>
         [DllImport("RKUpgrade.dll", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-        public static extern int RK_GetDeviceInfo([MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] uint [] pLayerArray, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] uint [] pUsbTypeArray, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] uint [] pDeviceTypeArray, int nArrayLen);  //获取各个设备类型
+        public static extern int RK_GetDeviceInfo([MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 3)] uint [] pLayerArray, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 3)] uint [] pUsbTypeArray, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 3)] uint [] pDeviceTypeArray, int nArrayLen);  //获取各个设备类型
 
         [DllImport("RKUpgrade.dll", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
         public static extern bool RK_EraseFlash(uint dwLayer = 0);

@@ -110,9 +110,11 @@ namespace DongleUpgrade
 
         private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
         {
-            int type = (int)wParam;
+            // Through long, so a parameter wider than 32 bits is cut, not an overflow; the low four
+            // bits of a system command are the system's own.
+            int type = (int)(long)wParam;
 
-            if (msg == Sky_COMAND && type == Sky_NORMAL)
+            if (msg == Sky_COMAND && (type & 0xFFF0) == Sky_NORMAL)
             {
                 System.Diagnostics.Process current = System.Diagnostics.Process.GetCurrentProcess();
                 if (current != null)

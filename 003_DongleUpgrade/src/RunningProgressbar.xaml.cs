@@ -31,6 +31,12 @@ namespace DongleUpgrade
            mTimer.Start();
         }
 
+        private void running_Unloaded(object sender, RoutedEventArgs e)
+        {
+            // Loaded starts a new timer each time, so this one ends here.
+            mTimer.Dispose();
+        }
+
         private void mTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             // Image.Source may only be set on the UI thread. mShowFirst is also only read and
