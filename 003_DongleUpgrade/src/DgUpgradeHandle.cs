@@ -450,12 +450,14 @@ namespace DongleUpgrade
                 m_ndownload.sPosstion = 0;
                 lStartPos = 0;
             }
+            HttpWebRequest httpDownload = null, httpDownload2 = null;
+            Stream Reader = null;
             try
             {
                 m_ndgupgrade.status = ENUM_UPGRADE_STAUE.THREAD_DOWLOAD;
                 //从远程网站获得升级文件
-                HttpWebRequest httpDownload = (HttpWebRequest)WebRequest.Create(m_ndownload.strimageUrl);
-                HttpWebRequest httpDownload2 = (HttpWebRequest)WebRequest.Create(m_ndownload.strimageUrl);
+                httpDownload = (HttpWebRequest)WebRequest.Create(m_ndownload.strimageUrl);
+                httpDownload2 = (HttpWebRequest)WebRequest.Create(m_ndownload.strimageUrl);
                 httpDownload2.ReadWriteTimeout = httpDownload.ReadWriteTimeout = 5000;
                 m_ndownload.FileLength = httpDownload2.GetResponse().ContentLength;
                 httpDownload2.GetResponse().Close();
@@ -486,7 +488,7 @@ namespace DongleUpgrade
                 {
                     httpDownload.AddRange((int)lStartPos); //set starpostion setvice stop
                 }
-                Stream Reader = httpDownload.GetResponse().GetResponseStream();
+                Reader = httpDownload.GetResponse().GetResponseStream();
                 byte[] nbytes = new byte[1024];
                 int nReadSize = 0;
                 if (m_ndownload.count <= 0)
@@ -532,6 +534,12 @@ namespace DongleUpgrade
                         break;
                     }
                 }
+                if (e.Result == null && !e.Cancel)
+                {
+                    // The stream ended without the count meeting the length: the download failed.
+                    m_ndownload.count = 0;
+                    e.Result = 1;
+                }
 
                 fStream.Close();
                 Reader.Close();
@@ -542,6 +550,9 @@ namespace DongleUpgrade
             {
                 LOG.Debug("DgUpgradeHandle.cs  line 502 " + ex.Message);
                 fStream.Close();
+                if (Reader != null) Reader.Close();
+                if (httpDownload2 != null) httpDownload2.Abort();
+                if (httpDownload != null) httpDownload.Abort();
                 m_ndownload.count = 0;
                 e.Result = 1;
             }
@@ -773,6 +784,8 @@ namespace DongleUpgrade
             catch (Exception ex)
             {
                 LOG.Error("Fialed to upgrade the device", ex);
+                e.Result = 0;
+                m_ndgupgrade.status = ENUM_UPGRADE_STAUE.THREAD_NOTRUNNING;
             }
             m_ndownload.isLocal = false;
             m_nDeviceState.isloader = false;
