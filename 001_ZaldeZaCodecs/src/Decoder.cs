@@ -70,6 +70,8 @@ namespace ZaldeZa.Codecs
 
 					if (rgb != null)
 					{
+						// The pixel block is ours, not the frame's, so it is freed first.
+						Marshal.FreeHGlobal((IntPtr)rgb->data0);
 						avutil.av_free(rgb);
 					}
 
