@@ -2031,11 +2031,15 @@ internal partial class Module1
 		uint i = 0u;
 		while (i < strLength)
 		{
-			if ((byte)(*(sbyte*)((IntPtr)(void*)strTmp + (int)i).ToPointer()) > 224)
+			if ((byte)(*(sbyte*)((IntPtr)(void*)strTmp + (int)i).ToPointer()) >= 240)
+			{
+				i += 4;
+			}
+			else if ((byte)(*(sbyte*)((IntPtr)(void*)strTmp + (int)i).ToPointer()) >= 224)
 			{
 				i += 3;
 			}
-			else if ((byte)(*(sbyte*)((IntPtr)(void*)strTmp + (int)i).ToPointer()) > 192)
+			else if ((byte)(*(sbyte*)((IntPtr)(void*)strTmp + (int)i).ToPointer()) >= 192)
 			{
 				i += 2;
 			}
@@ -2053,7 +2057,7 @@ internal partial class Module1
 		for (int i = 0; i < n; i++)
 		{
 			int lowBit = x & 1;
-			x >>= 1;
+			x = (int)((uint)x >> 1);
 			lowBit <<= 31;
 			x += lowBit;
 		}
@@ -2919,8 +2923,8 @@ internal partial class Module1
 			byte* data = (byte*)realloc((void*)*(int*)((IntPtr)self + 4).ToPointer(), desired);
 			if (data == null && desired > (uint)(*(int*)((IntPtr)self + 12).ToPointer()))
 			{
-				*(int*)self = 0;
-				result = 0u;
+				*(int*)self = -1;
+				result = uint.MaxValue;
 			}
 			else
 			{
