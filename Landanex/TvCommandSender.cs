@@ -39,7 +39,7 @@ namespace Landanex
                 // dropped.
                 request.Timeout = 300;
                 request.ReadWriteTimeout = 600;
-                using (var respose = (HttpWebResponse)request.GetResponse())
+                using (var response = (HttpWebResponse)request.GetResponse())
                 {
 
                 }

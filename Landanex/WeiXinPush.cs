@@ -68,7 +68,6 @@ namespace Landanex
                     request.ReadWriteTimeout = 2000;
                     using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                     {
-                        var status = response.StatusCode;
                     }
                 }
                 catch (Exception) { }

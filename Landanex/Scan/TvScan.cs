@@ -25,7 +25,7 @@ namespace Landanex.Scan
             {
                 try
                 {
-                    var json = (string)null;
+                    string json = null;
 
                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(SCAN_URL);
                     request.Timeout = 5000;
@@ -74,7 +74,7 @@ namespace Landanex.Scan
                     // One-second limits make an unreachable address fail quickly.
                     request.Timeout = 1000;
                     request.ReadWriteTimeout = 1000;
-                    var json = (string)null;
+                    string json = null;
                     using (var response = (HttpWebResponse)request.GetResponse())
                     {
                         if (response.StatusCode == HttpStatusCode.OK)
