@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 
 namespace ZaldeZa.Media
 {
@@ -14,7 +13,7 @@ namespace ZaldeZa.Media
 
         public unsafe byte *Data
         {
-            get { return (byte*)(data + front); }
+            get { return data + front; }
         }
         public unsafe int Capacity
         {
@@ -94,7 +93,7 @@ namespace ZaldeZa.Media
         {
             Dispose(false);
         }
-        protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected virtual unsafe void Dispose(bool disposing)
         {
             if (disposing)
             {

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Diagnostics;
-using System.Runtime.InteropServices;
 
 namespace ZaldeZa.RTP
 {
@@ -22,17 +21,16 @@ namespace ZaldeZa.RTP
         public ZaldeZa.Media.Buffer Frame;
         public event DataArrivedEventHander DataArrived;
 
-        protected unsafe void raise_DataArrived(byte* value0, int value1)
+        protected unsafe void raise_DataArrived(byte* data, int length)
         {
             DataArrivedEventHander eh = DataArrived;
             if (eh != null)
-                eh(value0, value1);
+                eh(data, length);
         }
         
         private unsafe void ReceivePackets()
 	    {
             RTPPacket *pack;
-            ZaldeZa.Media.Buffer frame;
             byte *ptr;
             int nb;
             bool discr=true;
@@ -47,30 +45,29 @@ namespace ZaldeZa.RTP
             {
                 try
                 {
-                    ZaldeZa.RTP.NativeMethods.WaitForData(sess);
+                    NativeMethods.WaitForData(sess);
                     if (disposed) break;
-                    ZaldeZa.RTP.NativeMethods.BeginDataAccess((RTPSession*)sess);
-                    bool hasdata=ZaldeZa.RTP.NativeMethods.GotoFirstSourceWithData((RTPSession*)sess);
-                    ZaldeZa.RTP.NativeMethods.EndDataAccess((RTPSession*)sess);
+                    NativeMethods.BeginDataAccess((RTPSession*)sess);
+                    bool hasdata=NativeMethods.GotoFirstSourceWithData((RTPSession*)sess);
+                    NativeMethods.EndDataAccess((RTPSession*)sess);
                     if(hasdata)
                     {
                         while(true)
                         {
-                            ZaldeZa.RTP.NativeMethods.BeginDataAccess((RTPSession*)sess);
-                            pack=ZaldeZa.RTP.NativeMethods.GetNextPacket((RTPSession*)sess);
-                            bool npack=(pack==null?false:true);
-                            ZaldeZa.RTP.NativeMethods.EndDataAccess((RTPSession*)sess);
+                            NativeMethods.BeginDataAccess((RTPSession*)sess);
+                            pack=NativeMethods.GetNextPacket((RTPSession*)sess);
+                            bool npack=pack!=null;
+                            NativeMethods.EndDataAccess((RTPSession*)sess);
                             if(npack)
                             {
                                     if(!paused)
                                     {
-                                        UInt32 pl=(UInt32)pack->payloadlength;
-                                        int t=(int)pl;
-                                        marker=ZaldeZa.RTP.NativeMethods.HasMarker(pack);
-                                        Track=ZaldeZa.RTP.NativeMethods.GetPayloadType(pack);
-                                        Timestamp=ZaldeZa.RTP.NativeMethods.GetTimestamp(pack);
-                                        seq=ZaldeZa.RTP.NativeMethods.GetSequenceNumber(pack);
-                                        ptr = ZaldeZa.RTP.NativeMethods.GetPayloadData(pack);
+                                        int t=pack->payloadlength;
+                                        marker=NativeMethods.HasMarker(pack);
+                                        Track=NativeMethods.GetPayloadType(pack);
+                                        Timestamp=NativeMethods.GetTimestamp(pack);
+                                        seq=NativeMethods.GetSequenceNumber(pack);
+                                        ptr = NativeMethods.GetPayloadData(pack);
                                         if (t < 1)
                                         {
                                             discr = true;
@@ -78,7 +75,7 @@ namespace ZaldeZa.RTP
                                             nb = 0;
                                         }
                                         else
-                                        switch((byte)(*ptr&0x1f))
+                                        switch(*ptr&0x1f)
                                         {
                                             case 28://FU-A
                                             case 29://FU-B
@@ -100,10 +97,9 @@ namespace ZaldeZa.RTP
                                                     Frame.Length = 0;
                                                     nb = 0;
 
-                                                    frame = Frame;
-                                                    frame.Length++;
+                                                    Frame.Length++;
                                                     nb=1;
-                                                    *((sbyte*)Frame.Data) = (sbyte)( ( (*(ptr-2))^(*(ptr-1)))&0x1f^(*(ptr-2)));
+                                                    *Frame.Data = (byte)( ( (*(ptr-2))^(*(ptr-1)))&0x1f^(*(ptr-2)));
                                                 }
                                                 oseq = (ushort)(oseq + 1);
                                                 if (oseq != seq)
@@ -126,26 +122,23 @@ namespace ZaldeZa.RTP
                                         }
                                         if(!discr)
                                         {
-                                            frame = Frame;
-                                            frame.Length += t;
-                                            frame.Write(nb,ptr, t);
+                                            Frame.Length += t;
+                                            Frame.Write(nb,ptr, t);
                                             nb += t;
                                         }
                                     }//!paused End
-                                    ZaldeZa.RTP.NativeMethods.DeletePacket((RTPSession*)sess, pack);
+                                    NativeMethods.DeletePacket((RTPSession*)sess, pack);
                                     if(nysp)
                                     {
-                                        seq = i++;
-                                        number=seq;
-                                        frame = Frame;
-                                        raise_DataArrived(frame.Data, frame.Length);
+                                        number = i++;
+                                        raise_DataArrived(Frame.Data, Frame.Length);
                                         nysp = false;
                                     }
                             }else
                             {
-                                ZaldeZa.RTP.NativeMethods.BeginDataAccess((RTPSession*)sess);
-                                bool ret=ZaldeZa.RTP.NativeMethods.GotoNextSourceWithData((RTPSession*)sess);
-                                ZaldeZa.RTP.NativeMethods.EndDataAccess((RTPSession*)sess);
+                                NativeMethods.BeginDataAccess((RTPSession*)sess);
+                                bool ret=NativeMethods.GotoNextSourceWithData((RTPSession*)sess);
+                                NativeMethods.EndDataAccess((RTPSession*)sess);
                                 if(!ret)
                                     break;
                             }
@@ -158,16 +151,16 @@ namespace ZaldeZa.RTP
             }//while
             stoped.Set();
        }
-        public unsafe Transporter(int port, double timestamp_unit, [MarshalAs(UnmanagedType.U1)] bool receivedata)
+        public unsafe Transporter(int port, double timestamp_unit, bool receivedata)
         {
             currentseq = 0;
-            EventSession *s, p = (EventSession *) ZaldeZa.RTP.NativeMethods.@new(34016);
+            EventSession *s, p = (EventSession *) NativeMethods.@new(34016);
             bool ok=false;
             try{
                 if(p!=null)
                 {
                     this.port=port;
-                    s = ZaldeZa.RTP.NativeMethods.CreateEventSession(p, port, timestamp_unit);
+                    s = NativeMethods.CreateEventSession(p, port, timestamp_unit);
                     ok=true;
                 }else
                 {
@@ -176,12 +169,12 @@ namespace ZaldeZa.RTP
                 }
             }finally{
                 if(!ok)
-                ZaldeZa.RTP.NativeMethods.delete(p);
+                NativeMethods.delete(p);
             }
             sess=s;
             paused=true;
             maxpayloadsize=1024;
-            ZaldeZa.RTP.NativeMethods.SetMaximumPacketSize((RTPSession*)s, 1044);
+            NativeMethods.SetMaximumPacketSize((RTPSession*)s, 1044);
             
             Frame = new ZaldeZa.Media.Buffer();
             old = 0; 
@@ -217,7 +210,7 @@ namespace ZaldeZa.RTP
             get { return maxpayloadsize; }
             set {
                 maxpayloadsize = value;
-                ZaldeZa.RTP.NativeMethods.SetMaximumPacketSize((RTPSession*)sess, (uint)(value+20)); }
+                NativeMethods.SetMaximumPacketSize((RTPSession*)sess, (uint)(value+20)); }
         }
         public byte Track
         {
@@ -247,20 +240,18 @@ namespace ZaldeZa.RTP
             UInt32 ts;
             int nb;
             byte b2;
-            ZaldeZa.Media.Buffer frame = Frame;
-            nb = frame.Length;
-            ptr = frame.Data;
+            nb = Frame.Length;
+            ptr = Frame.Data;
 
-            ZaldeZa.RTP.NativeMethods.clock();
             if (old == 0)
             {
-                old = (int)ZaldeZa.RTP.NativeMethods.clock();
+                old = NativeMethods.clock();
                 timestamp = 0;
             }
             else
             {
-                timestamp = (UInt32)((ZaldeZa.RTP.NativeMethods.clock() - old) * 90);
-                old = (int)ZaldeZa.RTP.NativeMethods.clock();
+                timestamp = (UInt32)((NativeMethods.clock() - old) * 90);
+                old = NativeMethods.clock();
             }
             if (nb > maxpayloadsize)
             {
@@ -283,17 +274,17 @@ namespace ZaldeZa.RTP
                     ptr -= 2;
                     *ptr = b2;
                     t = (i == 0 ? 128 : (i == n ? 64 : 0));
-                    *(sbyte*)(ptr + 1) = (sbyte)(b1 | t);
-                    ts = (UInt32)(i == n ? timestamp : 0);
+                    *(ptr + 1) = (byte)(b1 | t);
+                    ts = i == n ? timestamp : 0;
                     pl = (i == n ? j : (maxpayloadsize));
-                    ZaldeZa.RTP.NativeMethods.SendPacket((RTPSession*)sess, ptr, (uint)pl, track, i == n, ts);
+                    NativeMethods.SendPacket((RTPSession*)sess, ptr, (uint)pl, track, i == n, ts);
                     ptr += maxpayloadsize;
                 }
                 return n + 1;
             }
             else
             {
-                ZaldeZa.RTP.NativeMethods.SendPacket((RTPSession*)sess, ptr, (uint)nb, track, true, timestamp);
+                NativeMethods.SendPacket((RTPSession*)sess, ptr, (uint)nb, track, true, timestamp);
                 return 1;
             }
         }
@@ -302,7 +293,7 @@ namespace ZaldeZa.RTP
         /// </summary>
         public unsafe void AddDestination(string ip, int port)
         {
-            ZaldeZa.RTP.NativeMethods.AddDestination((RTPSession*)sess, ip, port);
+            NativeMethods.AddDestination((RTPSession*)sess, ip, port);
         }
         /// <summary>
         /// Ends the receive thread, destroys the session and frees Frame; a second call does nothing.
@@ -312,13 +303,13 @@ namespace ZaldeZa.RTP
             if (disposed)
                 return;
             disposed = true;
-            ZaldeZa.RTP.NativeMethods.delete(sess);
+            NativeMethods.delete(sess);
             if (wk != null)
                 stoped.WaitOne();
             sess = null;
             Frame.Close();
         }
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if (disposing)
                 Close();
