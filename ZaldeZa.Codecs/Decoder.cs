@@ -56,16 +56,14 @@ namespace ZaldeZa.Codecs
 		{
 			if (vdc != null)
 			{
-				SwsContext* sws = yuv_to_rgb;
-
 				// Rebuilds the RGB frame and scaler only when none exist yet or the decoder
 				// reports a new picture size, so a mid-stream resolution change gets matching
 				// buffers.
-				if (sws == null || rgb == null || vdc->width != width || vdc->height != height)
+				if (yuv_to_rgb == null || rgb == null || vdc->width != width || vdc->height != height)
 				{
-					if (sws != null)
+					if (yuv_to_rgb != null)
 					{
-						swscale.sws_freeContext(sws);
+						swscale.sws_freeContext(yuv_to_rgb);
 					}
 
 					if (rgb != null)
@@ -85,9 +83,7 @@ namespace ZaldeZa.Codecs
 					byte* rgb_buf = (byte*)Marshal.AllocHGlobal(num_bytes).ToPointer();
 					// The frame does not own rgb_buf; its planes point into this unmanaged block.
 					avcodec.avpicture_fill((AVPicture*)rgb, rgb_buf, rgb_pixel, width, height);
-					int h = height;
-					int w = width;
-					yuv_to_rgb = swscale.sws_getContext(w, h, yuv_pixel, w, h, rgb_pixel, swscale.SWS_BILINEAR, null, null, null);
+					yuv_to_rgb = swscale.sws_getContext(width, height, yuv_pixel, width, height, rgb_pixel, swscale.SWS_BILINEAR, null, null, null);
 				}
 			}
 		}
