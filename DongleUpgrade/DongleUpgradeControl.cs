@@ -22,7 +22,7 @@ namespace DongleUpgrade
 
         public DgUpgradeApi.DgUpgradeApi UpGradeHandler = new DgUpgradeApi.DgUpgradeApi();
 
-        private object obj = new object();
+        private object locker = new object();
 
         public DgUpgradeApi._UpgradeStepPromptProc pUpgradeStepPromptProc;
 
@@ -226,8 +226,8 @@ namespace DongleUpgrade
         {
             int nDevNum = 0;
             bool bMaskromMode = false;
-            mData.UpGradeStateText = "影棒处于运行状态，正在切换为升级模式,请稍等!";
-            Monitor.Enter(obj);
+            mData.UpGradeStateText = VersionControl.SwitchStateMsg;
+            Monitor.Enter(locker);
             if (m_islocal)
             {
                 mData.LocalPage = DgUpgradePage.upgrade_ing_page;
@@ -236,13 +236,13 @@ namespace DongleUpgrade
             {
                 mData.OnlinePage = DgUpgradePage.upgrade_ing_page;
             }
-            Monitor.Exit(obj);
+            Monitor.Exit(locker);
             mData.UpGradeStatu.status = DgUpgradeApi.DgUpgradeApi.ENUM_UPGRADE_STAUE.THREAD_SWITCHRUNNING;
             int tries = 0;
             while (true)
             {
-                string mac = pVersionControl.Execute("shell reboot loader");
-                if (mac == "error: device offline")
+                string output = pVersionControl.Execute(VersionControl.RbootLoaderMsg);
+                if (output == VersionControl.OffLineError)
                 {
                     return false;
                 }
@@ -260,7 +260,7 @@ namespace DongleUpgrade
             }
             mData.m_nDeviceState.isloader = true;
             mData.m_nDeviceState.rkdevconnectstate = RkdevConnectState.rockusb_found;
-            pVersionControl.Execute("kill-server");
+            pVersionControl.Execute(VersionControl.TadbExitMsg);
             return true;
         }
 
@@ -325,19 +325,19 @@ namespace DongleUpgrade
 
         public void ThreadProcUpGradeDevice(object sender, DoWorkEventArgs e)
         {
-            bool is_me = (bool)e.Argument;
+            bool isLocal = (bool)e.Argument;
             try
             {
-                if (!SwitchLoaderModeThread(is_me))
+                if (!SwitchLoaderModeThread(isLocal))
                 {
                     mData.m_nDeviceState.isloader = false;
                     mData.DeviceState = mData.m_nDeviceState;
                     e.Result = 0;
                     return;
                 }
-                Monitor.Enter(obj);
+                Monitor.Enter(locker);
                 mData.UpGradeStatu.status = DgUpgradeApi.DgUpgradeApi.ENUM_UPGRADE_STAUE.THREAD_RUNNING;
-                if ((bool)e.Argument)
+                if (isLocal)
                 {
                     mData.LocalPage = DgUpgradePage.upgrade_ing_page;
                 }
@@ -345,7 +345,7 @@ namespace DongleUpgrade
                 {
                     mData.OnlinePage = DgUpgradePage.upgrade_ing_page;
                 }
-                Monitor.Exit(obj);
+                Monitor.Exit(locker);
                 SearchThread_runing = false;
                 mData.m_nDeviceState.isloader = true;
                 mData.DeviceState = mData.m_nDeviceState;
@@ -372,15 +372,15 @@ namespace DongleUpgrade
             SearchThread_runing = true;
             if (result == 0)
             {
-                pVersionControl.PromptMessage("您的影棒已离线，请尝试插拔影棒\r\n重新连接!", 13u, 2);
+                pVersionControl.PromptMessage(VersionControl.OffLineErrorMsg, 13u, 2);
             }
             if (1 == result)
             {
-                pVersionControl.PromptMessage("恭喜您，升级成功!", 25u, 1);
+                pVersionControl.PromptMessage(VersionControl.UpGradeSuccess, 25u, 1);
             }
             if (2 == result)
             {
-                pVersionControl.PromptMessage("很遗憾，升级失败，请拔插设备\r\n重新升级!", 15u, 3);
+                pVersionControl.PromptMessage(VersionControl.UpGradeFailed, 15u, 3);
             }
             mData.LocalPage = DgUpgradePage.upgrade_local_page;
             mData.OnlinePage = DgUpgradePage.main_page;
@@ -403,7 +403,7 @@ namespace DongleUpgrade
 
             if (string.IsNullOrEmpty(pVerInfo.Final_Version))
             {
-                string mac = pVersionControl.Execute("shell cat /sys/class/net/wlan0/address");
+                string mac = pVersionControl.Execute(VersionControl.GetMacMsg);
                 if (CheckMac(ref mac))
                 {
                     if (pVersionControl != null)
@@ -412,18 +412,18 @@ namespace DongleUpgrade
                         pVersionControl.Normal_GetVersionInfo(mac, ref pVerInfo);
                         try
                         {
-                            string str2 = pVersionControl.Execute("shell test_client -system").Replace(".", "").Remove(0, 1);
-                            pVerInfo.Old_Version = (pVersionControl.isNumberic(str2, out int _) ? str2 : "000000000000");
-                            if (str2.CompareTo(pVerInfo.Final_Version) == 0)
+                            string oldVersion = pVersionControl.Execute(VersionControl.GetVersionByShell).Replace(".", "").Remove(0, 1);
+                            pVerInfo.Old_Version = (pVersionControl.isNumberic(oldVersion, out int _) ? oldVersion : "000000000000");
+                            if (oldVersion.CompareTo(pVerInfo.Final_Version) == 0)
                             {
-                                mData.DongleVersion = "未检测到升级包";
+                                mData.DongleVersion = VersionControl.NotFindImg;
                             }
                             else
                             {
                                 mData.DongleVersion = pVerInfo.Final_Version;
                                 mData.DongleMsgPage = (mData.DongleMsg = pVerInfo.VersionMsg);
                             }
-                            if (!string.IsNullOrEmpty(mData.DongleMsgPage) && mData.DongleMsgPage.CompareTo("未检测到升级包") == 0)
+                            if (!string.IsNullOrEmpty(mData.DongleMsgPage) && mData.DongleMsgPage.CompareTo(VersionControl.NotFindImg) == 0)
                             {
                                 mData.DongleMsgPage = "";
                             }
@@ -452,12 +452,12 @@ namespace DongleUpgrade
                 string pSn = null;
                 if (!Read_Sn(ref pSn))
                 {
-                    pVersionControl.PromptMessage("请检测影棒是否连接正常!", 13u, 2);
+                    pVersionControl.PromptMessage(VersionControl.DevieConnectState, 13u, 2);
                     return false;
                 }
                 pVersionControl.Loader_GetVersionInfo(pSn, ref pVerInfo);
                 mData.DongleMsgPage = (mData.DongleVersion = pVerInfo.Final_Version);
-                if (mData.DongleMsgPage.CompareTo("未检测到升级包") == 0)
+                if (mData.DongleMsgPage.CompareTo(VersionControl.NotFindImg) == 0)
                 {
                     mData.DongleMsgPage = "";
                 }
@@ -474,26 +474,26 @@ namespace DongleUpgrade
             {
                 result = false;
             }
-            if (mac == "error: more than one device and emulator")
+            if (mac == VersionControl.MoreDevicesError)
             {
-                pVersionControl.PromptMessage("亲,请暂时断开其它andorid设备,\r\n确保dongle可以正常升级!", 13u, 2);
+                pVersionControl.PromptMessage(VersionControl.MoreDevicesMsg, 13u, 2);
                 result = false;
             }
-            if (mac == "error: device not found")
+            if (mac == VersionControl.NotFindDeivce)
             {
                 result = false;
             }
-            if (mac == "error: device offline")
+            if (mac == VersionControl.OffLineError)
             {
-                pVersionControl.PromptMessage("您的影棒已离线，请尝试插拔影棒\r\n重新连接!", 13u, 2);
+                pVersionControl.PromptMessage(VersionControl.OffLineErrorMsg, 13u, 2);
                 result = false;
             }
-            if (mac == "* daemon not running. starting it now on port 5037 *")
+            if (mac == VersionControl.TadbNotRunComplete)
             {
                 Thread.Sleep(2000);
                 result = false;
             }
-            if (mac.Length == 17 && mac.Replace(":", "").Length == 12)
+            if (mac.Length == VersionControl.MacLength && mac.Replace(":", "").Length == 12)
             {
                 mac = mac.Replace(":", "");
                 result = true;
@@ -520,8 +520,8 @@ namespace DongleUpgrade
                 fileDownload = new FileDownload();
             }
             mData.UpGradeStatu.status = DgUpgradeApi.DgUpgradeApi.ENUM_UPGRADE_STAUE.THREAD_DOWLOAD;
-            FileInfo paramFile = AppFile("SysSet.ini");
-            FileInfo fileInfo = AppFile("update.img");
+            FileInfo paramFile = AppFile(VersionControl.ConfigName);
+            FileInfo fileInfo = AppFile(VersionControl.ImgFileName);
             if (fileInfo.Exists && paramFile.Exists)
             {
                 VersionControl.ReadString(ref pOldVerInfo);
@@ -565,10 +565,10 @@ namespace DongleUpgrade
             if (args == null || args.Result)
             {
                 VersionControl.Save(pVerInfo);
-                string text = System.Windows.Forms.Application.StartupPath + "\\Img\\";
-                if (Directory.Exists(text))
+                string imgDir = System.Windows.Forms.Application.StartupPath + "\\Img\\";
+                if (Directory.Exists(imgDir))
                 {
-                    OnLine_DongleUpgrade(text + "update.img");
+                    OnLine_DongleUpgrade(imgDir + VersionControl.ImgFileName);
                 }
             }
             else
@@ -593,18 +593,17 @@ namespace DongleUpgrade
 
         private FileInfo AppFile(string name)
         {
-            string text = System.Windows.Forms.Application.StartupPath + "\\Img\\";
-            string text2 = text + name;
-            if (!Directory.Exists(text))
+            string imgDir = System.Windows.Forms.Application.StartupPath + "\\Img\\";
+            string path = imgDir + name;
+            if (!Directory.Exists(imgDir))
             {
-                Directory.CreateDirectory(text);
+                Directory.CreateDirectory(imgDir);
             }
-            if (!File.Exists(text2))
+            if (!File.Exists(path))
             {
-                File.Create(text2).Close();
+                File.Create(path).Close();
             }
-            FileInfo result = new FileInfo(text2);
-            return result;
+            return new FileInfo(path);
         }
 
         public void UpgradeStepPromptProc(uint deviceLayer, ENUM_UPGRADE_PROMPT promptID, uint oldDeviceLayer = 0u)

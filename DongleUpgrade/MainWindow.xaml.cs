@@ -22,8 +22,8 @@ namespace DongleUpgrade
         /// WndProc checks msg and wParam against these two values to catch the system restore
         /// command.
         /// </summary>
-        private const int Sky_NORMAL = 61728;
-        private const int Sky_COMAND = 274;
+        private const int SC_RESTORE = 61728;
+        private const int WM_SYSCOMMAND = 274;
         private const int SW_SHOWNORMAL = 1;
 
         private Onlineupgrade upgradItem;
@@ -114,7 +114,7 @@ namespace DongleUpgrade
             // bits of a system command are the system's own.
             int type = (int)(long)wParam;
 
-            if (msg == Sky_COMAND && (type & 0xFFF0) == Sky_NORMAL)
+            if (msg == WM_SYSCOMMAND && (type & 0xFFF0) == SC_RESTORE)
             {
                 System.Diagnostics.Process current = System.Diagnostics.Process.GetCurrentProcess();
                 if (current != null)

@@ -280,8 +280,8 @@ namespace DongleUpgrade
             }
             // FileName is appended directly, so it must begin with a path separator.
             m_ndownload.strFileName = System.Windows.Forms.Application.StartupPath + FileName;
-            m_ndownload.strtmpFileName = System.Windows.Forms.Application.StartupPath + @"\Image\" + "update.tmp";
-            m_ndownload.strVerFileName = System.Windows.Forms.Application.StartupPath + @"\Ini\" + "SysSet.ini";
+            m_ndownload.strtmpFileName = System.Windows.Forms.Application.StartupPath + @"\Image\" + TempImgFileName;
+            m_ndownload.strVerFileName = System.Windows.Forms.Application.StartupPath + @"\Ini\" + ConfigName;
         }
 
         #endregion
