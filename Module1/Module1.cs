@@ -5,7 +5,7 @@ using System.Runtime.ConstrainedExecution;
 using System.Runtime.InteropServices;
 using System.Security;
 using System.Threading;
-using Node = std.ii._Node;
+using Node = std._Tree_nod._Node;
 
 internal partial class Module1
 {
@@ -13,22 +13,22 @@ internal partial class Module1
 	internal static int Uninitialized;
 
 	[FixedAddressValueType]
-	internal static d.Progress.State InitializedVtables;
+	internal static CrtImplementationDetails.Progress.State InitializedVtables;
 
 	[FixedAddressValueType]
 	internal static bool IsDefaultDomain;
 
 	[FixedAddressValueType]
-	internal static d.Progress.State InitializedNative;
+	internal static CrtImplementationDetails.Progress.State InitializedNative;
 
 	[FixedAddressValueType]
 	internal static int Initialized;
 
 	[FixedAddressValueType]
-	internal static d.Progress.State InitializedPerProcess;
+	internal static CrtImplementationDetails.Progress.State InitializedPerProcess;
 
 	[FixedAddressValueType]
-	internal static d.Progress.State InitializedPerAppDomain;
+	internal static CrtImplementationDetails.Progress.State InitializedPerAppDomain;
 
 	[FixedAddressValueType]
 	internal static uint __exit_list_size_app_domain;
@@ -106,17 +106,17 @@ internal partial class Module1
 	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern std.ag* StringAssign(std.ag* self, std.ag* _Right);
+	public unsafe static extern std.basic_string* StringAssign(std.basic_string* self, std.basic_string* _Right);
 
 	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern void StringDestroy(std.ag* self);
+	public unsafe static extern void StringDestroy(std.basic_string* self);
 
 	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern sbyte* StringCStr(std.ag* self);
+	public unsafe static extern sbyte* StringCStr(std.basic_string* self);
 
 	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -386,7 +386,7 @@ internal partial class Module1
 	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern std.ag* StringAssign(std.ag* self, sbyte* _Right);
+	public unsafe static extern std.basic_string* StringAssign(std.basic_string* self, sbyte* _Right);
 
 	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -549,7 +549,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool NeedsInitialization()
 	{
-		if ((anw() && !mi) || (anx() && !mk && __native_startup_state == __enative_startup_state.__uninitialized))
+		if ((DefaultDomainHasPerProcess() && !DefaultDomainInitializedPerProcess) || (DefaultDomainHasNative() && !DefaultDomainInitializedNative && __native_startup_state == __enative_startup_state.__uninitialized))
 		{
 			return true;
 		}
@@ -559,7 +559,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool NeedsUninitialization()
 	{
-		return mj;
+		return DefaultDomainEntered;
 	}
 
 	internal static void InitInitialized()
@@ -579,34 +579,34 @@ internal partial class Module1
 
 	internal static void InitInitializedPerProcess()
 	{
-		InitializedPerProcess = (d.Progress.State)0;
+		InitializedPerProcess = (CrtImplementationDetails.Progress.State)0;
 	}
 
 	internal static void InitInitializedNative()
 	{
-		InitializedNative = (d.Progress.State)0;
+		InitializedNative = (CrtImplementationDetails.Progress.State)0;
 	}
 
 	internal static void InitInitializedPerAppDomain()
 	{
-		InitializedPerAppDomain = (d.Progress.State)0;
+		InitializedPerAppDomain = (CrtImplementationDetails.Progress.State)0;
 	}
 
 	internal static void InitInitializedVtables()
 	{
-		InitializedVtables = (d.Progress.State)0;
+		InitializedVtables = (CrtImplementationDetails.Progress.State)0;
 	}
 
-	internal unsafe static void InitializeDefaultAppDomain(d.LanguageSupport* languageSupport)
+	internal unsafe static void InitializeDefaultAppDomain(CrtImplementationDetails.LanguageSupport* languageSupport)
 	{
-		GcRootAssign((g*)languageSupport, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-		aoa();
+		GcRootAssign((GcRoot*)languageSupport, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+		DefaultDomainInitialize();
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void InitializeUninitializer(d.LanguageSupport* languageSupport)
+	internal unsafe static void InitializeUninitializer(CrtImplementationDetails.LanguageSupport* languageSupport)
 	{
-		GcRootAssign((g*)languageSupport, "The C++ module failed to load during registration for the unload events.\n");
+		GcRootAssign((GcRoot*)languageSupport, "The C++ module failed to load during registration for the unload events.\n");
 		RegisterModuleUninitializer(new EventHandler(DomainUnload));
 	}
 
@@ -618,21 +618,21 @@ internal partial class Module1
 	internal unsafe static int UninitializeDefaultDomain(void* cookie)
 	{
 		_exit_callback();
-		mi = false;
-		if (mt)
+		DefaultDomainInitializedPerProcess = false;
+		if (DefaultDomainInitializedNativeFromCctor)
 		{
 			_cexit();
 			__native_startup_state = (__enative_startup_state)0;
-			mt = false;
+			DefaultDomainInitializedNativeFromCctor = false;
 		}
-		mk = false;
+		DefaultDomainInitializedNative = false;
 		return 0;
 	}
 
 	/// <summary>
 	/// Runs the per-domain exit callbacks at most once: the exchange lets only the first unload
-	/// event through, and only after initialization finished. The call that brings ml to zero also
-	/// calls aor.
+	/// event through, and only after initialization finished. The call that brings AllDomainsCount to zero also
+	/// calls DefaultDomainUninitialize.
 	/// </summary>
 	[PrePrepareMethod]
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
@@ -640,28 +640,28 @@ internal partial class Module1
 	{
 		if (Initialized != 0 && Interlocked.Exchange(ref Uninitialized, 1) == 0)
 		{
-			int remaining = Interlocked.Decrement(ref ml);
+			int remaining = Interlocked.Decrement(ref AllDomainsCount);
 			_app_exit_callback();
 			if (remaining == 0)
 			{
-				aor();
+				DefaultDomainUninitialize();
 			}
 		}
 	}
 
 	[DebuggerStepThrough]
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-	internal unsafe static void Cleanup(d.LanguageSupport* languageSupport, Exception innerException)
+	internal unsafe static void Cleanup(CrtImplementationDetails.LanguageSupport* languageSupport, Exception innerException)
 	{
 		try
 		{
 			// The result of this call's own decrement is captured before UninitializeAppDomain
 			// runs, so the later test does not depend on other callers.
-			bool isLast = Interlocked.Decrement(ref ml) == 0;
+			bool isLast = Interlocked.Decrement(ref AllDomainsCount) == 0;
 			UninitializeAppDomain();
 			if (isLast)
 			{
-				aor();
+				DefaultDomainUninitialize();
 			}
 		}
 		catch (Exception nestedException)
@@ -681,13 +681,13 @@ internal partial class Module1
 	/// </summary>
 	[DebuggerStepThrough]
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-	internal unsafe static void Initialize(d.LanguageSupport* languageSupport)
+	internal unsafe static void Initialize(CrtImplementationDetails.LanguageSupport* languageSupport)
 	{
 		bool flag = false;
 		RuntimeHelpers.PrepareConstrainedRegions();
 		try
 		{
-			GcRootAssign((g*)languageSupport, "The C++ module failed to load.\n");
+			GcRootAssign((GcRoot*)languageSupport, "The C++ module failed to load.\n");
 			// Raising the counter inside an empty try's finally means a thread abort cannot land
 			// between the increment and setting flag. Cleanup therefore runs only when the count
 			// was actually raised.
@@ -697,10 +697,10 @@ internal partial class Module1
 			}
 			finally
 			{
-				Interlocked.Increment(ref ml);
+				Interlocked.Increment(ref AllDomainsCount);
 				flag = true;
 			}
-			aoo(languageSupport);
+			LanguageSupportInitialize(languageSupport);
 		}
 		catch (Exception ex)
 		{
@@ -708,7 +708,7 @@ internal partial class Module1
 			{
 				Cleanup(languageSupport, ex);
 			}
-			ThrowModuleLoadException(GcRootGet((g*)languageSupport), ex);
+			ThrowModuleLoadException(GcRootGet((GcRoot*)languageSupport), ex);
 		}
 		catch
 		{
@@ -716,19 +716,19 @@ internal partial class Module1
 			{
 				Cleanup(languageSupport, null);
 			}
-			ThrowModuleLoadException(GcRootGet((g*)languageSupport), (Exception)null);
+			ThrowModuleLoadException(GcRootGet((GcRoot*)languageSupport), (Exception)null);
 		}
 	}
 
-	internal unsafe static d.LanguageSupport* LanguageSupportConstruct(d.LanguageSupport* languageSupport)
+	internal unsafe static CrtImplementationDetails.LanguageSupport* LanguageSupportConstruct(CrtImplementationDetails.LanguageSupport* languageSupport)
 	{
-		GcRootConstruct((g*)languageSupport);
+		GcRootConstruct((GcRoot*)languageSupport);
 		return languageSupport;
 	}
 
-	internal unsafe static void LanguageSupportDestruct(d.LanguageSupport* languageSupport)
+	internal unsafe static void LanguageSupportDestruct(CrtImplementationDetails.LanguageSupport* languageSupport)
 	{
-		GcRootDestruct((g*)languageSupport);
+		GcRootDestruct((GcRoot*)languageSupport);
 	}
 
 	/// <summary>
@@ -736,7 +736,7 @@ internal partial class Module1
 	/// starts with no target.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal unsafe static g* GcRootConstruct(g* root)
+	internal unsafe static GcRoot* GcRootConstruct(GcRoot* root)
 	{
 		IntPtr intPtr = (IntPtr)GCHandle.Alloc(null);
 		*(int*)root = (int)intPtr.ToPointer();
@@ -748,7 +748,7 @@ internal partial class Module1
 	/// further use.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal unsafe static void GcRootDestruct(g* root)
+	internal unsafe static void GcRootDestruct(GcRoot* root)
 	{
 		IntPtr intPtr = new IntPtr(*(int*)root);
 		GCHandle handle = (GCHandle)intPtr;
@@ -761,7 +761,7 @@ internal partial class Module1
 	/// returns the latest one.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal unsafe static g* GcRootAssign(g* root, string text)
+	internal unsafe static GcRoot* GcRootAssign(GcRoot* root, string text)
 	{
 		IntPtr intPtr = new IntPtr(*(int*)root);
 		GCHandle handle = (GCHandle)intPtr;
@@ -769,7 +769,7 @@ internal partial class Module1
 		return root;
 	}
 
-	internal unsafe static string GcRootGet(g* root)
+	internal unsafe static string GcRootGet(GcRoot* root)
 	{
 		IntPtr intPtr = new IntPtr(*(int*)root);
 		GCHandle handle = (GCHandle)intPtr;
@@ -787,12 +787,12 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static sbyte* LogicErrorWhat(std.logic_error* self)
 	{
-		return StringCStr((std.ag*)((sbyte*)self + 12));
+		return StringCStr((std.basic_string*)((sbyte*)self + 12));
 	}
 
 	internal unsafe static sbyte* RuntimeErrorWhat(std.runtime_error* self)
 	{
-		return StringCStr((std.ag*)((sbyte*)self + 12));
+		return StringCStr((std.basic_string*)((sbyte*)self + 12));
 	}
 
 	/// <summary>
@@ -833,10 +833,10 @@ internal partial class Module1
 				LockitAcquire(lockKind);
 				flag = true;
 			}
-			while (oq != null)
+			while (FacHead != null)
 			{
-				std._Fac_node* pNode = oq;
-				oq = (std._Fac_node*)*(int*)oq;
+				std._Fac_node* pNode = FacHead;
+				FacHead = (std._Fac_node*)*(int*)FacHead;
 				FacNodeDelete(pNode, 1u);
 			}
 		}
@@ -851,7 +851,7 @@ internal partial class Module1
 
 	internal unsafe static void* FacNodeDelete(std._Fac_node* pNode, uint __DeleteBehavior)
 	{
-		apu(pNode);
+		FacNodeDestroy(pNode);
 		if ((__DeleteBehavior & 1) != 0)
 		{
 			delete(pNode);
@@ -860,12 +860,12 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// The exit cleanup is registered only while oq is null, so it is added once. Each new 8-byte
+	/// The exit cleanup is registered only while FacHead is null, so it is added once. Each new 8-byte
 	/// node (next, facet) is pushed at the front.
 	/// </summary>
 	internal unsafe static void FacRegister(std.locale.facet* _Facptrarg)
 	{
-		if (oq == null)
+		if (FacHead == null)
 		{
 			_AtModuleExit_m((delegate*<void>)(&_Fac_tidy_m));
 		}
@@ -876,7 +876,7 @@ internal partial class Module1
 		{
 			if (ptr != null)
 			{
-				*(int*)ptr = (int)oq;
+				*(int*)ptr = (int)FacHead;
 				*(int*)((sbyte*)ptr + 4) = (int)_Facptrarg;
 				result = ptr;
 				flag = true;
@@ -894,7 +894,7 @@ internal partial class Module1
 				delete(ptr);
 			}
 		}
-		oq = result;
+		FacHead = result;
 	}
 
 	[SpecialName]
@@ -918,7 +918,7 @@ internal partial class Module1
 	internal unsafe static void LockSet(object value)
 	{
 		LockHandle = null;
-		aqb(value);
+		LockConstruct(value);
 	}
 
 	[DebuggerStepThrough]
@@ -926,7 +926,7 @@ internal partial class Module1
 	internal static bool LockIsInitialized()
 	{
 		byte isSet;
-		if (aqc() == null)
+		if (LockObject() == null)
 		{
 			isSet = 0;
 		}
@@ -940,7 +940,7 @@ internal partial class Module1
 	/// <summary>
 	/// The lock object is created on the first reference, with the count restarted at 0.
 	/// LockRemoveRef and LockRelease each drop one reference, and whichever drops the last calls
-	/// aqd.
+	/// LockDestruct.
 	/// </summary>
 	[DebuggerStepThrough]
 	internal unsafe static void LockAddRef()
@@ -949,7 +949,7 @@ internal partial class Module1
 		{
 			object value = new object();
 			LockHandle = null;
-			aqb(value);
+			LockConstruct(value);
 			LockRefCount = 0;
 		}
 		LockRefCount = LockRefCount + 1;
@@ -961,20 +961,20 @@ internal partial class Module1
 		LockRefCount = LockRefCount - 1;
 		if (LockRefCount == 0)
 		{
-			aqd();
+			LockDestruct();
 		}
 	}
 
 	[DebuggerStepThrough]
 	internal static void LockEnter()
 	{
-		Monitor.Enter(aqc());
+		Monitor.Enter(LockObject());
 	}
 
 	[DebuggerStepThrough]
 	internal static void LockExit()
 	{
-		Monitor.Exit(aqc());
+		Monitor.Exit(LockObject());
 	}
 
 	/// <summary>
@@ -987,7 +987,7 @@ internal partial class Module1
 		bool flag = false;
 		if (LockIsInitialized())
 		{
-			Monitor.Enter(aqc());
+			Monitor.Enter(LockObject());
 			flag = true;
 		}
 		return flag;
@@ -1000,7 +1000,7 @@ internal partial class Module1
 		bool flag = false;
 		if (LockIsInitialized())
 		{
-			Monitor.Exit(aqc());
+			Monitor.Exit(LockObject());
 			flag = true;
 		}
 		return flag;
@@ -1020,7 +1020,7 @@ internal partial class Module1
 		LockRefCount = LockRefCount - 1;
 		if (LockRefCount == 0)
 		{
-			aqd();
+			LockDestruct();
 		}
 	}
 
@@ -1036,9 +1036,9 @@ internal partial class Module1
 		if (LockInitialize() == flag)
 		{
 			IntPtr intPtr = Marshal.AllocHGlobal(128);
-			qe = (delegate*<void>*)_encode_pointer(intPtr.ToPointer());
-			qf = qe;
-			qd = 32u;
+			__onexitbegin_m = (delegate*<void>*)_encode_pointer(intPtr.ToPointer());
+			__onexitend_m = __onexitbegin_m;
+			__exit_list_size = 32u;
 			result = 1;
 		}
 		return result;
@@ -1065,7 +1065,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static ModuleHandle GetThisModuleHandle()
 	{
-		return typeof(d.ThisModule).Module.ModuleHandle;
+		return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
 	}
 
 	/// <summary>
@@ -1088,7 +1088,7 @@ internal partial class Module1
 
 	internal unsafe static sbyte* cJSON_GetErrorPtr()
 	{
-		return rw;
+		return ParseErrorPtr;
 	}
 
 	/// <summary>
@@ -1269,7 +1269,7 @@ internal partial class Module1
 
 	internal unsafe static sbyte* PrintString(cJSON* item)
 	{
-		return aqy((sbyte*)*(int*)((IntPtr)item + 16).ToPointer());
+		return PrintStringPtr((sbyte*)*(int*)((IntPtr)item + 16).ToPointer());
 	}
 
 	/// <summary>
@@ -1288,18 +1288,18 @@ internal partial class Module1
 	/// <summary>
 	/// Builds the tree under a fresh root, and any parse failure deletes the partial tree. With
 	/// require_null_terminated set, anything other than whitespace after the value fails the parse.
-	/// That position is stored in rw, which cJSON_GetErrorPtr returns.
+	/// That position is stored in ParseErrorPtr, which cJSON_GetErrorPtr returns.
 	/// </summary>
 	internal unsafe static cJSON* cJSON_ParseWithOpts(sbyte* value, sbyte** return_parse_end, int require_null_terminated)
 	{
 		sbyte* end = (sbyte*)0;
-		cJSON* c = aqt();
-		// rw is cleared first, so a value left over from an earlier parse is not mistaken for this
+		cJSON* c = NewItem();
+		// ParseErrorPtr is cleared first, so a value left over from an earlier parse is not mistaken for this
 		// one's.
-		rw = null;
+		ParseErrorPtr = null;
 		if (c != null)
 		{
-			end = arb(c, Skip(value));
+			end = ParseValue(c, Skip(value));
 			if (end == null)
 			{
 				cJSON_Delete(c);
@@ -1311,7 +1311,7 @@ internal partial class Module1
 				if (*end != 0)
 				{
 					cJSON_Delete(c);
-					rw = end;
+					ParseErrorPtr = end;
 					return null;
 				}
 			}
@@ -1332,16 +1332,16 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// The formatted and unformatted forms differ only in the last argument passed to arc.
+	/// The formatted and unformatted forms differ only in the last argument passed to PrintValue.
 	/// </summary>
 	internal unsafe static sbyte* cJSON_Print(cJSON* item)
 	{
-		return arc(item, 0, 1);
+		return PrintValue(item, 0, 1);
 	}
 
 	internal unsafe static sbyte* cJSON_PrintUnformatted(cJSON* item)
 	{
-		return arc(item, 0, 0);
+		return PrintValue(item, 0, 0);
 	}
 
 	/// <summary>
@@ -1353,7 +1353,7 @@ internal partial class Module1
 	{
 		if (*value != 91)
 		{
-			rw = value;
+			ParseErrorPtr = value;
 			return null;
 		}
 		*(int*)((IntPtr)item + 12).ToPointer() = 5;
@@ -1363,13 +1363,13 @@ internal partial class Module1
 		{
 			return (sbyte*)((IntPtr)((void*)value) + 1).ToPointer();
 		}
-		cJSON* child = aqt();
+		cJSON* child = NewItem();
 		*(int*)((IntPtr)item + 8).ToPointer() = (int)child;
 		if (*(int*)((IntPtr)item + 8).ToPointer() == 0)
 		{
 			return null;
 		}
-		value = Skip(arb(child, Skip(value)));
+		value = Skip(ParseValue(child, Skip(value)));
 		// On failure, the elements already linked stay under item and are freed when
 		// cJSON_ParseWithOpts deletes the root.
 		if (value == null)
@@ -1380,7 +1380,7 @@ internal partial class Module1
 		// is parsed. The list therefore stays linked even if that element fails.
 		while (*value == 44)
 		{
-			cJSON* newItem = aqt();
+			cJSON* newItem = NewItem();
 			if (newItem == null)
 			{
 				return null;
@@ -1388,7 +1388,7 @@ internal partial class Module1
 			*(int*)child = (int)newItem;
 			*(int*)((IntPtr)newItem + 4).ToPointer() = (int)child;
 			child = newItem;
-			value = Skip(arb(child, Skip((sbyte*)((IntPtr)((void*)value) + 1).ToPointer())));
+			value = Skip(ParseValue(child, Skip((sbyte*)((IntPtr)((void*)value) + 1).ToPointer())));
 			if (value == null)
 			{
 				return null;
@@ -1398,7 +1398,7 @@ internal partial class Module1
 		{
 			return (sbyte*)((IntPtr)((void*)value) + 1).ToPointer();
 		}
-		rw = value;
+		ParseErrorPtr = value;
 		return null;
 	}
 
@@ -1411,7 +1411,7 @@ internal partial class Module1
 		cJSON* child;
 		if (*value != 123)
 		{
-			rw = value;
+			ParseErrorPtr = value;
 			return null;
 		}
 		*(int*)((IntPtr)item + 12).ToPointer() = 6;
@@ -1420,13 +1420,13 @@ internal partial class Module1
 		{
 			return (sbyte*)((IntPtr)((void*)value) + 1).ToPointer();
 		}
-		child = aqt();
+		child = NewItem();
 		*(int*)((IntPtr)item + 8).ToPointer() = (int)child;
 		if (*(int*)((IntPtr)item + 8).ToPointer() == 0)
 		{
 			return null;
 		}
-		value = Skip(aqx(child, Skip(value)));
+		value = Skip(ParseString(child, Skip(value)));
 		if (value == null)
 		{
 			return null;
@@ -1437,17 +1437,17 @@ internal partial class Module1
 		// the value parsed next into the same node cannot overwrite the key.
 		if (*value != 58)
 		{
-			rw = value;
+			ParseErrorPtr = value;
 			return null;
 		}
-		value = Skip(arb(child, Skip((sbyte*)((IntPtr)((void*)value) + 1).ToPointer())));
+		value = Skip(ParseValue(child, Skip((sbyte*)((IntPtr)((void*)value) + 1).ToPointer())));
 		if (value == null)
 		{
 			return null;
 		}
 		while (*value == 44)
 		{
-			cJSON* newItem = aqt();
+			cJSON* newItem = NewItem();
 			if (newItem == null)
 			{
 				return null;
@@ -1455,7 +1455,7 @@ internal partial class Module1
 			*(int*)child = (int)newItem;
 			*(int*)((IntPtr)newItem + 4).ToPointer() = (int)child;
 			child = newItem;
-			value = Skip(aqx(child, Skip((sbyte*)((IntPtr)((void*)value) + 1).ToPointer())));
+			value = Skip(ParseString(child, Skip((sbyte*)((IntPtr)((void*)value) + 1).ToPointer())));
 			if (value == null)
 			{
 				return null;
@@ -1464,10 +1464,10 @@ internal partial class Module1
 			*(int*)((IntPtr)child + 16).ToPointer() = 0;
 			if (*value != 58)
 			{
-				rw = value;
+				ParseErrorPtr = value;
 				return null;
 			}
-			value = Skip(arb(child, Skip((sbyte*)((IntPtr)((void*)value) + 1).ToPointer())));
+			value = Skip(ParseValue(child, Skip((sbyte*)((IntPtr)((void*)value) + 1).ToPointer())));
 			if (value == null)
 			{
 				return null;
@@ -1477,7 +1477,7 @@ internal partial class Module1
 		{
 			return (sbyte*)((IntPtr)((void*)value) + 1).ToPointer();
 		}
-		rw = value;
+		ParseErrorPtr = value;
 		return null;
 	}
 
@@ -1536,7 +1536,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static cJSON* CreateReference(cJSON* item)
 	{
-		cJSON* ptr = aqt();
+		cJSON* ptr = NewItem();
 		if (ptr == null)
 		{
 			return null;
@@ -1614,7 +1614,7 @@ internal partial class Module1
 
 	/// <summary>
 	/// When the key is missing, nothing changes and the caller still owns newitem. Otherwise
-	/// newitem receives its own copy of the key from aqs.
+	/// newitem receives its own copy of the key from StrDup.
 	/// </summary>
 	internal unsafe static void cJSON_ReplaceItemInObject(cJSON* @object, sbyte* @string, cJSON* newitem)
 	{
@@ -1627,14 +1627,14 @@ internal partial class Module1
 		}
 		if (ptr != null)
 		{
-			*(int*)((IntPtr)newitem + 32).ToPointer() = (int)aqs(@string);
+			*(int*)((IntPtr)newitem + 32).ToPointer() = (int)StrDup(@string);
 			cJSON_ReplaceItemInArray(@object, num, newitem);
 		}
 	}
 
 	internal unsafe static cJSON* cJSON_CreateNull()
 	{
-		cJSON* ptr = aqt();
+		cJSON* ptr = NewItem();
 		if (ptr != null)
 		{
 			*(int*)((IntPtr)ptr + 12).ToPointer() = 2;
@@ -1644,7 +1644,7 @@ internal partial class Module1
 
 	internal unsafe static cJSON* cJSON_CreateTrue()
 	{
-		cJSON* ptr = aqt();
+		cJSON* ptr = NewItem();
 		if (ptr != null)
 		{
 			*(int*)((IntPtr)ptr + 12).ToPointer() = 1;
@@ -1654,7 +1654,7 @@ internal partial class Module1
 
 	internal unsafe static cJSON* cJSON_CreateFalse()
 	{
-		cJSON* ptr = aqt();
+		cJSON* ptr = NewItem();
 		if (ptr != null)
 		{
 			*(int*)((IntPtr)ptr + 12).ToPointer() = 0;
@@ -1664,7 +1664,7 @@ internal partial class Module1
 
 	internal unsafe static cJSON* cJSON_CreateBool(int b)
 	{
-		cJSON* ptr = aqt();
+		cJSON* ptr = NewItem();
 		if (ptr != null)
 		{
 			*(int*)((IntPtr)ptr + 12).ToPointer() = ((b != 0) ? 1 : 0);
@@ -1674,7 +1674,7 @@ internal partial class Module1
 
 	internal unsafe static cJSON* cJSON_CreateNumber(double num)
 	{
-		cJSON* ptr = aqt();
+		cJSON* ptr = NewItem();
 		if (ptr != null)
 		{
 			*(int*)((IntPtr)ptr + 12).ToPointer() = 3;
@@ -1686,18 +1686,18 @@ internal partial class Module1
 
 	internal unsafe static cJSON* cJSON_CreateString(sbyte* @string)
 	{
-		cJSON* ptr = aqt();
+		cJSON* ptr = NewItem();
 		if (ptr != null)
 		{
 			*(int*)((IntPtr)ptr + 12).ToPointer() = 4;
-			*(int*)((IntPtr)ptr + 16).ToPointer() = (int)aqs(@string);
+			*(int*)((IntPtr)ptr + 16).ToPointer() = (int)StrDup(@string);
 		}
 		return ptr;
 	}
 
 	internal unsafe static cJSON* cJSON_CreateArray()
 	{
-		cJSON* ptr = aqt();
+		cJSON* ptr = NewItem();
 		if (ptr != null)
 		{
 			*(int*)((IntPtr)ptr + 12).ToPointer() = 5;
@@ -1707,7 +1707,7 @@ internal partial class Module1
 
 	internal unsafe static cJSON* cJSON_CreateObject()
 	{
-		cJSON* ptr = aqt();
+		cJSON* ptr = NewItem();
 		if (ptr != null)
 		{
 			*(int*)((IntPtr)ptr + 12).ToPointer() = 6;
@@ -1831,7 +1831,7 @@ internal partial class Module1
 		{
 			return null;
 		}
-		newitem = aqt();
+		newitem = NewItem();
 		if (newitem == null)
 		{
 			return null;
@@ -1841,7 +1841,7 @@ internal partial class Module1
 		*(double*)((IntPtr)newitem + 24).ToPointer() = *(double*)((IntPtr)item + 24).ToPointer();
 		if (*(int*)((IntPtr)item + 16).ToPointer() != 0)
 		{
-			*(int*)((IntPtr)newitem + 16).ToPointer() = (int)aqs((sbyte*)*(int*)((IntPtr)item + 16).ToPointer());
+			*(int*)((IntPtr)newitem + 16).ToPointer() = (int)StrDup((sbyte*)*(int*)((IntPtr)item + 16).ToPointer());
 			if (*(int*)((IntPtr)newitem + 16).ToPointer() == 0)
 			{
 				cJSON_Delete(newitem);
@@ -1850,7 +1850,7 @@ internal partial class Module1
 		}
 		if (*(int*)((IntPtr)item + 32).ToPointer() != 0)
 		{
-			*(int*)((IntPtr)newitem + 32).ToPointer() = (int)aqs((sbyte*)*(int*)((IntPtr)item + 32).ToPointer());
+			*(int*)((IntPtr)newitem + 32).ToPointer() = (int)StrDup((sbyte*)*(int*)((IntPtr)item + 32).ToPointer());
 			if (*(int*)((IntPtr)newitem + 32).ToPointer() == 0)
 			{
 				cJSON_Delete(newitem);
@@ -2214,19 +2214,19 @@ internal partial class Module1
 		}
 		*(int*)((IntPtr)context + 20).ToPointer() = *(int*)((IntPtr)context + 20).ToPointer() + (int)(inputLen >> 29);
 		// Worked example: 63 bytes are buffered and 5 arrive. partLen is 1, and that one byte
-		// completes the buffer, which arm processes. No further full block fits, so the remaining
+		// completes the buffer, which MD5Transform processes. No further full block fits, so the remaining
 		// 4 bytes are stored at the start of the buffer.
 		uint partLen = 64 - index;
 		uint i;
 		if (inputLen >= partLen)
 		{
 			memcpy((byte*)((IntPtr)((void*)context) + 24 + (int)index).ToPointer(), input, partLen);
-			arm((uint*)context, (byte*)((IntPtr)((void*)context) + 24).ToPointer());
-			// Whole 64-byte blocks are handed to arm straight from input, without going through
+			MD5Transform((uint*)context, (byte*)((IntPtr)((void*)context) + 24).ToPointer());
+			// Whole 64-byte blocks are handed to MD5Transform straight from input, without going through
 			// the buffer.
 			for (i = partLen; i + 63 < inputLen; i += 64)
 			{
-				arm((uint*)context, (byte*)((IntPtr)((void*)input) + (int)i).ToPointer());
+				MD5Transform((uint*)context, (byte*)((IntPtr)((void*)input) + (int)i).ToPointer());
 			}
 			index = 0u;
 		}
@@ -2375,7 +2375,7 @@ internal partial class Module1
 
 	internal unsafe static void ParcelDestroy(Parcel* self)
 	{
-		atx(self);
+		ParcelFreeDataNoInit(self);
 	}
 
 	internal unsafe static byte* ParcelData(Parcel* self)
@@ -2426,11 +2426,11 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// The data size changes only when aua returns 0, so a failed call leaves the old size.
+	/// The data size changes only when ParcelContinueWrite returns 0, so a failed call leaves the old size.
 	/// </summary>
 	internal unsafe static uint ParcelSetDataSize(Parcel* self, uint size)
 	{
-		uint err = aua(self, size);
+		uint err = ParcelContinueWrite(self, size);
 		if (err == 0)
 		{
 			*(int*)((IntPtr)self + 8).ToPointer() = (int)size;
@@ -2458,7 +2458,7 @@ internal partial class Module1
 		uint result;
 		if (size > (uint)(*(int*)((IntPtr)self + 12).ToPointer()))
 		{
-			result = aua(self, size);
+			result = ParcelContinueWrite(self, size);
 		}
 		else
 		{
@@ -2628,25 +2628,25 @@ internal partial class Module1
 
 	internal unsafe static uint ParcelWriteInt32(Parcel* self, int val)
 	{
-		uint result = axg(self, val);
+		uint result = WriteAlignedInt32(self, val);
 		return result;
 	}
 
 	internal unsafe static uint ParcelWriteInt64(Parcel* self, long val)
 	{
-		uint result = axh(self, val);
+		uint result = WriteAlignedInt64(self, val);
 		return result;
 	}
 
 	internal unsafe static uint ParcelWriteFloat(Parcel* self, float val)
 	{
-		uint result = axi(self, val);
+		uint result = WriteAlignedFloat(self, val);
 		return result;
 	}
 
 	internal unsafe static uint ParcelWriteDouble(Parcel* self, double val)
 	{
-		uint result = axj(self, val);
+		uint result = WriteAlignedDouble(self, val);
 		return result;
 	}
 
@@ -2656,7 +2656,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static uint ParcelWriteIntPtr(Parcel* self, int val)
 	{
-		uint result = axg(self, val);
+		uint result = WriteAlignedInt32(self, val);
 		return result;
 	}
 
@@ -2724,7 +2724,7 @@ internal partial class Module1
 
 	internal unsafe static int ParcelReadInt32(Parcel* self)
 	{
-		int result = axk(self);
+		int result = ReadAlignedInt32(self);
 		return result;
 	}
 
@@ -2736,7 +2736,7 @@ internal partial class Module1
 
 	internal unsafe static long ParcelReadInt64(Parcel* self)
 	{
-		long result = axl(self);
+		long result = ReadAlignedInt64(self);
 		return result;
 	}
 
@@ -2748,7 +2748,7 @@ internal partial class Module1
 
 	internal unsafe static float ParcelReadFloat(Parcel* self)
 	{
-		float result = axm(self);
+		float result = ReadAlignedFloat(self);
 		return result;
 	}
 
@@ -2760,7 +2760,7 @@ internal partial class Module1
 
 	internal unsafe static double ParcelReadDouble(Parcel* self)
 	{
-		double result = axn(self);
+		double result = ReadAlignedDouble(self);
 		return result;
 	}
 
@@ -2772,7 +2772,7 @@ internal partial class Module1
 
 	internal unsafe static int ParcelReadIntPtr(Parcel* self)
 	{
-		int result = axk(self);
+		int result = ReadAlignedInt32(self);
 		return result;
 	}
 
@@ -2809,12 +2809,12 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static int ParcelReadExceptionCode(Parcel* self)
 	{
-		int code = axk(self);
+		int code = ReadAlignedInt32(self);
 		int result;
 		if (code == -128)
 		{
 			int headerStart = (int)ParcelDataPosition(self);
-			int headerSize = axk(self);
+			int headerSize = ReadAlignedInt32(self);
 			uint newPos = (uint)headerStart + (uint)headerSize;
 			if (headerSize >= 0 && newPos >= (uint)headerStart && newPos <= (uint)(*(int*)((IntPtr)self + 8).ToPointer()))
 			{
@@ -2877,18 +2877,18 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Releases through atx and then reinitialises, so the parcel can be written again without
+	/// Releases through ParcelFreeDataNoInit and then reinitialises, so the parcel can be written again without
 	/// being constructed anew.
 	/// </summary>
 	internal unsafe static void ParcelFreeData(Parcel* self)
 	{
-		atx(self);
+		ParcelFreeDataNoInit(self);
 		ParcelInitState(self);
 	}
 
 	/// <summary>
 	/// Grows to 1.5 times the current data size plus the requested length. With size 100 and len 20
-	/// the target is 180. A target that does not exceed the current size skips aua and returns 0.
+	/// the target is 180. A target that does not exceed the current size skips ParcelContinueWrite and returns 0.
 	/// </summary>
 	internal unsafe static uint ParcelGrowData(Parcel* self, uint len)
 	{
@@ -2900,7 +2900,7 @@ internal partial class Module1
 		}
 		else
 		{
-			err = aua(self, newSize);
+			err = ParcelContinueWrite(self, newSize);
 		}
 		uint result = err;
 		return result;
@@ -2908,7 +2908,7 @@ internal partial class Module1
 
 	/// <summary>
 	/// When +40 is non-zero, the buffer is not realloc'd. Instead the parcel is freed,
-	/// reinitialised, and aua is asked for desired bytes.
+	/// reinitialised, and ParcelContinueWrite is asked for desired bytes.
 	/// </summary>
 	internal unsafe static uint ParcelRestartWrite(Parcel* self, uint desired)
 	{
@@ -2916,7 +2916,7 @@ internal partial class Module1
 		if (*(int*)((IntPtr)self + 40).ToPointer() != 0)
 		{
 			ParcelFreeData(self);
-			result = aua(self, desired);
+			result = ParcelContinueWrite(self, desired);
 		}
 		else
 		{
@@ -3010,15 +3010,15 @@ internal partial class Module1
 		*(int*)((IntPtr)self + 8).ToPointer() = 0;
 	}
 
-	internal unsafe static void MultimapDestroy(std.hv* self)
+	internal unsafe static void MultimapDestroy(std.multimap* self)
 	{
-		aun((std.hs*)self);
+		TreeTidy((std._Tree*)self);
 	}
 
 	[SpecialName]
-	internal unsafe static std.hv* MultimapAssign(std.hv* self, std.hv* other)
+	internal unsafe static std.multimap* MultimapAssign(std.multimap* self, std.multimap* other)
 	{
-		aum((std.hs*)self, (std.hs*)other);
+		TreeAssign((std._Tree*)self, (std._Tree*)other);
 		return self;
 	}
 
@@ -3030,15 +3030,15 @@ internal partial class Module1
 
 	internal unsafe static void TreeDestroy(std.ig* self)
 	{
-		TreeValDestroy((std.ih*)self);
+		TreeValDestroy((std._Tree_val*)self);
 	}
 
-	internal unsafe static void TreeValDestroy(std.ih* self)
+	internal unsafe static void TreeValDestroy(std._Tree_val* self)
 	{
-		TreeNodDestroy((std.ii*)self);
+		TreeNodDestroy((std._Tree_nod*)self);
 	}
 
-	internal unsafe static void TreeNodDestroy(std.ii* self)
+	internal unsafe static void TreeNodDestroy(std._Tree_nod* self)
 	{
 		TreeCompDestroy((std.ij*)self);
 	}
@@ -3053,36 +3053,36 @@ internal partial class Module1
 		return KeyOf(NodeValue(_Pnode));
 	}
 
-	internal unsafe static std.hs.iterator* TreeEnd(std.hs* self, std.hs.iterator* where)
+	internal unsafe static std._Tree.iterator* TreeEnd(std._Tree* self, std._Tree.iterator* where)
 	{
 		IteratorConstruct(where, (Node*)*(int*)((IntPtr)self + 24).ToPointer(), self);
 		return where;
 	}
 
-	internal unsafe static std.hx* TreeGetAllocator(std.hs* self, std.hx* allocator)
+	internal unsafe static std.allocator* TreeGetAllocator(std._Tree* self, std.allocator* allocator)
 	{
-		AllocatorConstruct(allocator, (std.hx*)((IntPtr)self + 20).ToPointer());
+		AllocatorConstruct(allocator, (std.allocator*)((IntPtr)self + 20).ToPointer());
 		return allocator;
 	}
 
-	internal unsafe static std.hu* TreeKeyComp(std.hs* self, std.hu* comparer)
+	internal unsafe static std.less* TreeKeyComp(std._Tree* self, std.less* comparer)
 	{
 		return comparer;
 	}
 
-	internal unsafe static std.hs.iterator* TreeLowerBound(std.hs* self, std.hs.iterator* where, char** _Keyval)
+	internal unsafe static std._Tree.iterator* TreeLowerBound(std._Tree* self, std._Tree.iterator* where, char** _Keyval)
 	{
 		IteratorConstruct(where, TreeLowerBoundNode(self, _Keyval), self);
 		return where;
 	}
 
 	/// <summary>
-	/// Copies the structure through auy, then recomputes leftmost and rightmost. An empty copy
+	/// Copies the structure through TreeCopyNodes, then recomputes leftmost and rightmost. An empty copy
 	/// points both at the head.
 	/// </summary>
-	internal unsafe static void TreeCopy(std.hs* self, std.hs* _Right)
+	internal unsafe static void TreeCopy(std._Tree* self, std._Tree* _Right)
 	{
-		*(int*)TreeRoot(self) = (int)auy(self, (Node*)*(int*)TreeRoot(_Right), (Node*)*(int*)((IntPtr)self + 24).ToPointer());
+		*(int*)TreeRoot(self) = (int)TreeCopyNodes(self, (Node*)*(int*)TreeRoot(_Right), (Node*)*(int*)((IntPtr)self + 24).ToPointer());
 		*(int*)((IntPtr)self + 28).ToPointer() = (int)TreeSize(_Right);
 		if (*NodeIsNil((Node*)*(int*)TreeRoot(self)) == 0)
 		{
@@ -3101,9 +3101,9 @@ internal partial class Module1
 	/// root, its left slot the leftmost node and its right slot the rightmost. In an empty tree all
 	/// three point at the head itself and the size at +28 is 0.
 	/// </summary>
-	internal unsafe static void TreeInit(std.hs* self)
+	internal unsafe static void TreeInit(std._Tree* self)
 	{
-		*(int*)((IntPtr)self + 24).ToPointer() = (int)avy(self);
+		*(int*)((IntPtr)self + 24).ToPointer() = (int)TreeBuyNode(self);
 		*NodeIsNil((Node*)*(int*)((IntPtr)self + 24).ToPointer()) = 1;
 		*(int*)TreeRoot(self) = *(int*)((IntPtr)self + 24).ToPointer();
 		*(int*)TreeLeftmost(self) = *(int*)((IntPtr)self + 24).ToPointer();
@@ -3111,13 +3111,13 @@ internal partial class Module1
 		*(int*)((IntPtr)self + 28).ToPointer() = 0;
 	}
 
-	internal unsafe static std.hx* AllocatorConstruct(std.hx* self)
+	internal unsafe static std.allocator* AllocatorConstruct(std.allocator* self)
 	{
 		return self;
 	}
 
 	[SpecialName]
-	internal unsafe static std.hx* AllocatorConstruct(std.hx* self, std.hx* other)
+	internal unsafe static std.allocator* AllocatorConstruct(std.allocator* self, std.allocator* other)
 	{
 		return self;
 	}
@@ -3127,7 +3127,7 @@ internal partial class Module1
 	/// addresses are different keys.
 	/// </summary>
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool LessCompare(std.hu* self, char** _Left, char** _Right)
+	internal unsafe static bool LessCompare(std.less* self, char** _Left, char** _Right)
 	{
 		int num;
 		if ((uint)(*(int*)_Left) < (uint)(*(int*)_Right))
@@ -3142,9 +3142,9 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static std.ik* IteratorDeref(std.hs.iterator* self)
+	internal unsafe static std.pair* IteratorDeref(std._Tree.iterator* self)
 	{
-		return ConstIteratorDeref((std.hs.const_iterator*)self);
+		return ConstIteratorDeref((std._Tree.const_iterator*)self);
 	}
 
 	/// <summary>
@@ -3152,7 +3152,7 @@ internal partial class Module1
 	/// before their nodes are compared.
 	/// </summary>
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool ConstIteratorEquals(std.hs.const_iterator* self, std.hs.const_iterator* _Right)
+	internal unsafe static bool ConstIteratorEquals(std._Tree.const_iterator* self, std._Tree.const_iterator* _Right)
 	{
 		if (!IteratorBaseHasContainer((std._Iterator_base_aux*)self) || !IteratorBaseSameContainer((std._Iterator_base_aux*)self, (std._Iterator_base_aux*)_Right))
 		{
@@ -3171,13 +3171,13 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static Node* ConstIteratorNode(std.hs.const_iterator* self)
+	internal unsafe static Node* ConstIteratorNode(std._Tree.const_iterator* self)
 	{
 		Node* result = (Node*)*(int*)((IntPtr)self + 4).ToPointer();
 		return result;
 	}
 
-	internal unsafe static std.ik* PairConstruct(std.ik* self, char** _Val1, char** _Val2)
+	internal unsafe static std.pair* PairConstruct(std.pair* self, char** _Val1, char** _Val2)
 	{
 		*(int*)self = *(int*)_Val1;
 		*(int*)((IntPtr)self + 4).ToPointer() = *(int*)_Val2;
@@ -3208,18 +3208,18 @@ internal partial class Module1
 		return (Node**)((IntPtr)_Pnode + 8).ToPointer();
 	}
 
-	internal unsafe static std.ik* NodeValue(Node* _Pnode)
+	internal unsafe static std.pair* NodeValue(Node* _Pnode)
 	{
-		return (std.ik*)((IntPtr)_Pnode + 12).ToPointer();
+		return (std.pair*)((IntPtr)_Pnode + 12).ToPointer();
 	}
 
-	internal unsafe static std.hs.iterator* TreeBegin(std.hs* self, std.hs.iterator* where)
+	internal unsafe static std._Tree.iterator* TreeBegin(std._Tree* self, std._Tree.iterator* where)
 	{
 		IteratorConstruct(where, (Node*)*(int*)TreeLeftmost(self), self);
 		return where;
 	}
 
-	internal unsafe static uint TreeSize(std.hs* self)
+	internal unsafe static uint TreeSize(std._Tree* self)
 	{
 		uint result = (uint)(*(int*)((IntPtr)self + 28).ToPointer());
 		return result;
@@ -3229,13 +3229,13 @@ internal partial class Module1
 	/// Returns the first node whose key is not less than _Keyval. When every key is smaller it
 	/// returns the head, which acts as end.
 	/// </summary>
-	internal unsafe static Node* TreeLowerBoundNode(std.hs* self, char** _Keyval)
+	internal unsafe static Node* TreeLowerBoundNode(std._Tree* self, char** _Keyval)
 	{
 		Node* node = (Node*)*(int*)TreeRoot(self);
 		Node* where = (Node*)*(int*)((IntPtr)self + 24).ToPointer();
 		while (*NodeIsNil(node) == 0)
 		{
-			if (LessCompare((std.hu*)((IntPtr)self + 8).ToPointer(), TreeKey(node), _Keyval))
+			if (LessCompare((std.less*)((IntPtr)self + 8).ToPointer(), TreeKey(node), _Keyval))
 			{
 				node = (Node*)*(int*)NodeRight(node);
 				continue;
@@ -3246,7 +3246,7 @@ internal partial class Module1
 		return where;
 	}
 
-	internal unsafe static Node** TreeLeftmost(std.hs* self)
+	internal unsafe static Node** TreeLeftmost(std._Tree* self)
 	{
 		return NodeLeft((Node*)*(int*)((IntPtr)self + 24).ToPointer());
 	}
@@ -3269,17 +3269,17 @@ internal partial class Module1
 		return _Pnode;
 	}
 
-	internal unsafe static Node** TreeRightmost(std.hs* self)
+	internal unsafe static Node** TreeRightmost(std._Tree* self)
 	{
 		return NodeRight((Node*)*(int*)((IntPtr)self + 24).ToPointer());
 	}
 
-	internal unsafe static Node** TreeRoot(std.hs* self)
+	internal unsafe static Node** TreeRoot(std._Tree* self)
 	{
 		return NodeParent((Node*)*(int*)((IntPtr)self + 24).ToPointer());
 	}
 
-	internal unsafe static char** KeyOf(std.ik* _Val)
+	internal unsafe static char** KeyOf(std.pair* _Val)
 	{
 		return (char**)_Val;
 	}
@@ -3299,13 +3299,13 @@ internal partial class Module1
 		NodePtrDestroy(_Ptr);
 	}
 
-	internal unsafe static std.hs.iterator* IteratorConstruct(std.hs.iterator* self, Node* _Pnode, std.hs* _Plist)
+	internal unsafe static std._Tree.iterator* IteratorConstruct(std._Tree.iterator* self, Node* _Pnode, std._Tree* _Plist)
 	{
-		ConstIteratorConstruct((std.hs.const_iterator*)self, _Pnode, _Plist);
+		ConstIteratorConstruct((std._Tree.const_iterator*)self, _Pnode, _Plist);
 		return self;
 	}
 
-	internal unsafe static std.hs.const_iterator* ConstIteratorConstruct(std.hs.const_iterator* self)
+	internal unsafe static std._Tree.const_iterator* ConstIteratorConstruct(std._Tree.const_iterator* self)
 	{
 		TreeValIterConstruct((std.ir*)self);
 		*(int*)((IntPtr)self + 4).ToPointer() = 0;
@@ -3315,26 +3315,26 @@ internal partial class Module1
 	/// <summary>
 	/// Dereferencing end (the head node) reports an invalid parameter.
 	/// </summary>
-	internal unsafe static std.ik* ConstIteratorDeref(std.hs.const_iterator* self)
+	internal unsafe static std.pair* ConstIteratorDeref(std._Tree.const_iterator* self)
 	{
 		if (!IteratorBaseHasContainer((std._Iterator_base_aux*)self))
 		{
 			_invalid_parameter_noinfo();
 		}
-		if (*(int*)((IntPtr)self + 4).ToPointer() == *(int*)((IntPtr)aru((std._Iterator_base_aux*)self) + 24).ToPointer())
+		if (*(int*)((IntPtr)self + 4).ToPointer() == *(int*)((IntPtr)IteratorBaseGetContainer((std._Iterator_base_aux*)self) + 24).ToPointer())
 		{
 			_invalid_parameter_noinfo();
 		}
 		return NodeValue((Node*)*(int*)((IntPtr)self + 4).ToPointer());
 	}
 
-	internal unsafe static std.hs.const_iterator* ConstIteratorPreIncrement(std.hs.const_iterator* self)
+	internal unsafe static std._Tree.const_iterator* ConstIteratorPreIncrement(std._Tree.const_iterator* self)
 	{
 		ConstIteratorInc(self);
 		return self;
 	}
 
-	internal unsafe static std.hs.const_iterator* ConstIteratorPreDecrement(std.hs.const_iterator* self)
+	internal unsafe static std._Tree.const_iterator* ConstIteratorPreDecrement(std._Tree.const_iterator* self)
 	{
 		ConstIteratorDec(self);
 		return self;
@@ -3342,11 +3342,11 @@ internal partial class Module1
 
 	internal unsafe static std.ir* TreeValIterConstruct(std.ir* self)
 	{
-		RanitConstruct((std.it*)self);
+		RanitConstruct((std._Ranit*)self);
 		return self;
 	}
 
-	internal unsafe static std.it* RanitConstruct(std.it* self)
+	internal unsafe static std._Ranit* RanitConstruct(std._Ranit* self)
 	{
 		IteratorBaseConstruct((std._Iterator_base_aux*)self);
 		return self;
@@ -3357,16 +3357,16 @@ internal partial class Module1
 		return (sbyte*)((IntPtr)_Pnode + 20).ToPointer();
 	}
 
-	internal unsafe static uint TreeMaxSize(std.hs* self)
+	internal unsafe static uint TreeMaxSize(std._Tree* self)
 	{
-		uint result = AllocatorMaxSize((std.hx*)((IntPtr)self + 20).ToPointer());
+		uint result = AllocatorMaxSize((std.allocator*)((IntPtr)self + 20).ToPointer());
 		return result;
 	}
 
 	/// <summary>
 	/// Frees every node and restores the empty state set up by TreeInit.
 	/// </summary>
-	internal unsafe static void TreeEraseAll(std.hs* self)
+	internal unsafe static void TreeEraseAll(std._Tree* self)
 	{
 		TreeErase(self, (Node*)*(int*)TreeRoot(self));
 		*(int*)TreeRoot(self) = *(int*)((IntPtr)self + 24).ToPointer();
@@ -3379,7 +3379,7 @@ internal partial class Module1
 	/// Recurses only into right subtrees and loops down the left. Each node's left child is read
 	/// before the node is freed.
 	/// </summary>
-	internal unsafe static void TreeErase(std.hs* self, Node* _Rootnode)
+	internal unsafe static void TreeErase(std._Tree* self, Node* _Rootnode)
 	{
 		for (Node* node = _Rootnode; *NodeIsNil(node) == 0; _Rootnode = node)
 		{
@@ -3394,7 +3394,7 @@ internal partial class Module1
 	/// A left rotation. When _Wherenode was the root, the head's parent slot is updated to the new
 	/// root.
 	/// </summary>
-	internal unsafe static void TreeRotateLeft(std.hs* self, Node* _Wherenode)
+	internal unsafe static void TreeRotateLeft(std._Tree* self, Node* _Wherenode)
 	{
 		Node* pnode = (Node*)*(int*)NodeRight(_Wherenode);
 		*(int*)NodeRight(_Wherenode) = *(int*)NodeLeft(pnode);
@@ -3422,7 +3422,7 @@ internal partial class Module1
 	/// <summary>
 	/// The mirror image of TreeRotateLeft.
 	/// </summary>
-	internal unsafe static void TreeRotateRight(std.hs* self, Node* _Wherenode)
+	internal unsafe static void TreeRotateRight(std._Tree* self, Node* _Wherenode)
 	{
 		Node* pnode = (Node*)*(int*)NodeLeft(_Wherenode);
 		*(int*)NodeLeft(_Wherenode) = *(int*)NodeRight(pnode);
@@ -3449,7 +3449,7 @@ internal partial class Module1
 
 	internal unsafe static Node* NodeAllocatorAllocate(std.ip* self, uint _Count)
 	{
-		return axu(_Count, null);
+		return AllocateNodes(_Count, null);
 	}
 
 	internal unsafe static void NodePtrAllocatorConstruct(std.iq* self, Node** _Ptr, Node** _Val)
@@ -3457,13 +3457,13 @@ internal partial class Module1
 		NodePtrConstruct(_Ptr, _Val);
 	}
 
-	internal unsafe static std.hs.iterator* IteratorPreDecrement(std.hs.iterator* self)
+	internal unsafe static std._Tree.iterator* IteratorPreDecrement(std._Tree.iterator* self)
 	{
-		ConstIteratorPreDecrement((std.hs.const_iterator*)self);
+		ConstIteratorPreDecrement((std._Tree.const_iterator*)self);
 		return self;
 	}
 
-	internal unsafe static std.hs.const_iterator* ConstIteratorConstruct(std.hs.const_iterator* self, Node* _Pnode, std.hs* _Plist)
+	internal unsafe static std._Tree.const_iterator* ConstIteratorConstruct(std._Tree.const_iterator* self, Node* _Pnode, std._Tree* _Plist)
 	{
 		TreeValIterConstruct((std.ir*)self);
 		*(int*)((IntPtr)self + 4).ToPointer() = (int)_Pnode;
@@ -3476,7 +3476,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool ConstIteratorNotEquals(std.hs.const_iterator* self, std.hs.const_iterator* _Right)
+	internal unsafe static bool ConstIteratorNotEquals(std._Tree.const_iterator* self, std._Tree.const_iterator* _Right)
 	{
 		int num;
 		if (!ConstIteratorEquals(self, _Right))
@@ -3495,7 +3495,7 @@ internal partial class Module1
 	/// Stepping back from end (the head) goes to the rightmost node. Stepping back from the first
 	/// node reports an invalid parameter.
 	/// </summary>
-	internal unsafe static void ConstIteratorDec(std.hs.const_iterator* self)
+	internal unsafe static void ConstIteratorDec(std._Tree.const_iterator* self)
 	{
 		if (!IteratorBaseHasContainer((std._Iterator_base_aux*)self))
 		{
@@ -3541,7 +3541,7 @@ internal partial class Module1
 	/// the right subtree, or else the first ancestor reached from a left child. Climbing out of the
 	/// last node lands on the head, which is end.
 	/// </summary>
-	internal unsafe static void ConstIteratorInc(std.hs.const_iterator* self)
+	internal unsafe static void ConstIteratorInc(std._Tree.const_iterator* self)
 	{
 		if (!IteratorBaseHasContainer((std._Iterator_base_aux*)self))
 		{
@@ -3575,7 +3575,7 @@ internal partial class Module1
 	/// 536870911 is 0xFFFFFFFF / 8, the largest count of 8-byte elements a 32-bit size can express.
 	/// Each element here is a pair of two 4-byte pointers.
 	/// </summary>
-	internal unsafe static uint AllocatorMaxSize(std.hx* self)
+	internal unsafe static uint AllocatorMaxSize(std.allocator* self)
 	{
 		uint count = 536870911u;
 		uint maxSize;
@@ -3598,7 +3598,7 @@ internal partial class Module1
 
 	internal unsafe static std._Aux_cont* AuxAllocatorAllocate(std.io* self, uint _Count)
 	{
-		return axy(_Count, null);
+		return AllocateAuxConts(_Count, null);
 	}
 
 	/// <summary>
@@ -3673,7 +3673,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static std.iq* NodePtrAllocatorFrom(std.iq* self, std.hx* other)
+	internal unsafe static std.iq* NodePtrAllocatorFrom(std.iq* self, std.allocator* other)
 	{
 		return self;
 	}
@@ -3692,7 +3692,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static std.ip* NodeAllocatorFrom(std.ip* self, std.hx* other)
+	internal unsafe static std.ip* NodeAllocatorFrom(std.ip* self, std.allocator* other)
 	{
 		return self;
 	}
@@ -3713,19 +3713,19 @@ internal partial class Module1
 	{
 	}
 
-	internal unsafe static std.io* AuxAllocatorFrom(std.io* self, std.hx* other)
+	internal unsafe static std.io* AuxAllocatorFrom(std.io* self, std.allocator* other)
 	{
 		return self;
 	}
 
-	internal unsafe static std.ik* IteratorArrow(std.hs.iterator* self)
+	internal unsafe static std.pair* IteratorArrow(std._Tree.iterator* self)
 	{
 		return IteratorDeref(self);
 	}
 
-	internal unsafe static std.hs.iterator* IteratorPreIncrement(std.hs.iterator* self)
+	internal unsafe static std._Tree.iterator* IteratorPreIncrement(std._Tree.iterator* self)
 	{
-		ConstIteratorPreIncrement((std.hs.const_iterator*)self);
+		ConstIteratorPreIncrement((std._Tree.const_iterator*)self);
 		return self;
 	}
 
