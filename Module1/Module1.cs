@@ -1130,31 +1130,31 @@ internal partial class Module1
 		if (*num == 45)
 		{
 			sign = -1.0;
-			num = (sbyte*)((IntPtr)((void*)num) + 1).ToPointer();
+			num = num + 1;
 		}
 		// A single leading zero is consumed before the integer digits.
 		if (*num == 48)
 		{
-			num = (sbyte*)((IntPtr)((void*)num) + 1).ToPointer();
+			num = num + 1;
 		}
 		if (*num >= 49 && *num <= 57)
 		{
 			do
 			{
 				value = value * 10.0 + (sbyte)(*num - 48);
-				num = (sbyte*)((IntPtr)((void*)num) + 1).ToPointer();
+				num = num + 1;
 			}
 			while (*num >= 48 && *num <= 57);
 		}
 		// The fraction is taken only when a digit follows the point. Otherwise the point is left
 		// for the caller to reject.
-		if (*num == 46 && *(sbyte*)((IntPtr)((void*)num) + 1).ToPointer() >= 48 && *(sbyte*)((IntPtr)((void*)num) + 1).ToPointer() <= 57)
+		if (*num == 46 && *(num + 1) >= 48 && *(num + 1) <= 57)
 		{
-			num = (sbyte*)((IntPtr)((void*)num) + 1).ToPointer();
+			num = num + 1;
 			do
 			{
 				value = value * 10.0 + (sbyte)(*num - 48);
-				num = (sbyte*)((IntPtr)((void*)num) + 1).ToPointer();
+				num = num + 1;
 				scale -= 1.0;
 			}
 			while (*num >= 48 && *num <= 57);
@@ -1162,20 +1162,20 @@ internal partial class Module1
 		// The exponent sign is optional, and an 'e' with no digits after it adds 0.
 		if (*num == 101 || *num == 69)
 		{
-			num = (sbyte*)((IntPtr)((void*)num) + 1).ToPointer();
+			num = num + 1;
 			if (*num == 43)
 			{
-				num = (sbyte*)((IntPtr)((void*)num) + 1).ToPointer();
+				num = num + 1;
 			}
 			else if (*num == 45)
 			{
 				signsubscale = -1;
-				num = (sbyte*)((IntPtr)((void*)num) + 1).ToPointer();
+				num = num + 1;
 			}
 			while (*num >= 48 && *num <= 57)
 			{
 				subscale = subscale * 10 + (sbyte)(*num - 48);
-				num = (sbyte*)((IntPtr)((void*)num) + 1).ToPointer();
+				num = num + 1;
 			}
 		}
 		// Type 3 is the number type. The double at +24 and the int at +20 are both set; the int is
@@ -1211,7 +1211,7 @@ internal partial class Module1
 			num += (uint)(sbyte)(*str + 10 - 97);
 		}
 		num <<= 4;
-		str = (sbyte*)((IntPtr)((void*)str) + 1).ToPointer();
+		str = str + 1;
 		if (*str >= 48 && *str <= 57)
 		{
 			num += (uint)(sbyte)(*str - 48);
@@ -1229,7 +1229,7 @@ internal partial class Module1
 			num += (uint)(sbyte)(*str + 10 - 97);
 		}
 		num <<= 4;
-		str = (sbyte*)((IntPtr)((void*)str) + 1).ToPointer();
+		str = str + 1;
 		if (*str >= 48 && *str <= 57)
 		{
 			num += (uint)(sbyte)(*str - 48);
@@ -1247,7 +1247,7 @@ internal partial class Module1
 			num += (uint)(sbyte)(*str + 10 - 97);
 		}
 		num <<= 4;
-		str = (sbyte*)((IntPtr)((void*)str) + 1).ToPointer();
+		str = str + 1;
 		if (*str >= 48 && *str <= 57)
 		{
 			num += (uint)(sbyte)(*str - 48);
@@ -1357,11 +1357,11 @@ internal partial class Module1
 			return null;
 		}
 		*(int*)((IntPtr)item + 12).ToPointer() = 5;
-		value = Skip((sbyte*)((IntPtr)((void*)value) + 1).ToPointer());
+		value = Skip(value + 1);
 		// "[]" returns at once and leaves the child pointer untouched.
 		if (*value == 93)
 		{
-			return (sbyte*)((IntPtr)((void*)value) + 1).ToPointer();
+			return value + 1;
 		}
 		cJSON* child = NewItem();
 		*(int*)((IntPtr)item + 8).ToPointer() = (int)child;
@@ -1388,7 +1388,7 @@ internal partial class Module1
 			*(int*)child = (int)newItem;
 			*(int*)((IntPtr)newItem + 4).ToPointer() = (int)child;
 			child = newItem;
-			value = Skip(ParseValue(child, Skip((sbyte*)((IntPtr)((void*)value) + 1).ToPointer())));
+			value = Skip(ParseValue(child, Skip(value + 1)));
 			if (value == null)
 			{
 				return null;
@@ -1396,7 +1396,7 @@ internal partial class Module1
 		}
 		if (*value == 93)
 		{
-			return (sbyte*)((IntPtr)((void*)value) + 1).ToPointer();
+			return value + 1;
 		}
 		ParseErrorPtr = value;
 		return null;
@@ -1415,10 +1415,10 @@ internal partial class Module1
 			return null;
 		}
 		*(int*)((IntPtr)item + 12).ToPointer() = 6;
-		value = Skip((sbyte*)((IntPtr)((void*)value) + 1).ToPointer());
+		value = Skip(value + 1);
 		if (*value == 125)
 		{
-			return (sbyte*)((IntPtr)((void*)value) + 1).ToPointer();
+			return value + 1;
 		}
 		child = NewItem();
 		*(int*)((IntPtr)item + 8).ToPointer() = (int)child;
@@ -1440,7 +1440,7 @@ internal partial class Module1
 			ParseErrorPtr = value;
 			return null;
 		}
-		value = Skip(ParseValue(child, Skip((sbyte*)((IntPtr)((void*)value) + 1).ToPointer())));
+		value = Skip(ParseValue(child, Skip(value + 1)));
 		if (value == null)
 		{
 			return null;
@@ -1455,7 +1455,7 @@ internal partial class Module1
 			*(int*)child = (int)newItem;
 			*(int*)((IntPtr)newItem + 4).ToPointer() = (int)child;
 			child = newItem;
-			value = Skip(ParseString(child, Skip((sbyte*)((IntPtr)((void*)value) + 1).ToPointer())));
+			value = Skip(ParseString(child, Skip(value + 1)));
 			if (value == null)
 			{
 				return null;
@@ -1467,7 +1467,7 @@ internal partial class Module1
 				ParseErrorPtr = value;
 				return null;
 			}
-			value = Skip(ParseValue(child, Skip((sbyte*)((IntPtr)((void*)value) + 1).ToPointer())));
+			value = Skip(ParseValue(child, Skip(value + 1)));
 			if (value == null)
 			{
 				return null;
@@ -1475,7 +1475,7 @@ internal partial class Module1
 		}
 		if (*value == 125)
 		{
-			return (sbyte*)((IntPtr)((void*)value) + 1).ToPointer();
+			return value + 1;
 		}
 		ParseErrorPtr = value;
 		return null;
@@ -1891,71 +1891,71 @@ internal partial class Module1
 		{
 			if (*json == 32)
 			{
-				json = (sbyte*)((IntPtr)((void*)json) + 1).ToPointer();
+				json = json + 1;
 			}
 			else if (*json == 9)
 			{
-				json = (sbyte*)((IntPtr)((void*)json) + 1).ToPointer();
+				json = json + 1;
 			}
 			else if (*json == 13)
 			{
-				json = (sbyte*)((IntPtr)((void*)json) + 1).ToPointer();
+				json = json + 1;
 			}
 			else if (*json == 10)
 			{
-				json = (sbyte*)((IntPtr)((void*)json) + 1).ToPointer();
+				json = json + 1;
 			}
-			else if (*json == 47 && *(sbyte*)((IntPtr)((void*)json) + 1).ToPointer() == 47)
+			else if (*json == 47 && *(json + 1) == 47)
 			{
 				while (*json != 0 && *json != 10)
 				{
-					json = (sbyte*)((IntPtr)((void*)json) + 1).ToPointer();
+					json = json + 1;
 				}
 			}
-			else if (*json == 47 && *(sbyte*)((IntPtr)((void*)json) + 1).ToPointer() == 42)
+			else if (*json == 47 && *(json + 1) == 42)
 			{
-				while (*json != 0 && (*json != 42 || *(sbyte*)((IntPtr)((void*)json) + 1).ToPointer() != 47))
+				while (*json != 0 && (*json != 42 || *(json + 1) != 47))
 				{
-					json = (sbyte*)((IntPtr)((void*)json) + 1).ToPointer();
+					json = json + 1;
 				}
 				// An unclosed block comment runs to the end of the text. The two closing bytes are
 				// skipped only for a closed comment.
 				if (*json != 0)
 				{
-					json = (sbyte*)((IntPtr)((void*)json) + 2).ToPointer();
+					json = json + 2;
 				}
 			}
 			else if (*json == 34)
 			{
 				*ptr = *json;
-				ptr = (sbyte*)((IntPtr)((void*)ptr) + 1).ToPointer();
-				json = (sbyte*)((IntPtr)((void*)json) + 1).ToPointer();
+				ptr = ptr + 1;
+				json = json + 1;
 				// String literals are copied unchanged. A backslash carries the next byte with it,
 				// so an escaped quote does not end the literal.
 				while (*json != 0 && *json != 34)
 				{
-					if (*json == 92 && *(sbyte*)((IntPtr)((void*)json) + 1).ToPointer() != 0)
+					if (*json == 92 && *(json + 1) != 0)
 					{
 						*ptr = *json;
-						ptr = (sbyte*)((IntPtr)((void*)ptr) + 1).ToPointer();
-						json = (sbyte*)((IntPtr)((void*)json) + 1).ToPointer();
+						ptr = ptr + 1;
+						json = json + 1;
 					}
 					*ptr = *json;
-					ptr = (sbyte*)((IntPtr)((void*)ptr) + 1).ToPointer();
-					json = (sbyte*)((IntPtr)((void*)json) + 1).ToPointer();
+					ptr = ptr + 1;
+					json = json + 1;
 				}
 				if (*json != 0)
 				{
 					*ptr = *json;
-					ptr = (sbyte*)((IntPtr)((void*)ptr) + 1).ToPointer();
-					json = (sbyte*)((IntPtr)((void*)json) + 1).ToPointer();
+					ptr = ptr + 1;
+					json = json + 1;
 				}
 			}
 			else
 			{
 				*ptr = *json;
-				ptr = (sbyte*)((IntPtr)((void*)ptr) + 1).ToPointer();
-				json = (sbyte*)((IntPtr)((void*)json) + 1).ToPointer();
+				ptr = ptr + 1;
+				json = json + 1;
 			}
 		}
 		*ptr = 0;
@@ -1963,8 +1963,7 @@ internal partial class Module1
 
 	internal unsafe static VideoInfo* getVideoList_cntv(sbyte* IqiyiUrl)
 	{
-		VideoInfo* result = null;
-		return result;
+		return null;
 	}
 
 	/// <summary>
@@ -2079,8 +2078,7 @@ internal partial class Module1
 
 	internal unsafe static VideoInfo* getVideoList_funshion(sbyte* IqiyiUrl)
 	{
-		VideoInfo* result = null;
-		return result;
+		return null;
 	}
 
 	/// <summary>
@@ -2165,8 +2163,7 @@ internal partial class Module1
 
 	internal unsafe static VideoInfo* getVideoList_m1905(sbyte* IqiyiUrl)
 	{
-		VideoInfo* result = null;
-		return result;
+		return null;
 	}
 
 	internal static int currentParse()
@@ -2275,8 +2272,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void* @new(uint size, void* _Where)
 	{
-		void* result = _Where;
-		return result;
+		return _Where;
 	}
 
 	internal unsafe static void delete(void* _Where, void* place)
@@ -2331,8 +2327,7 @@ internal partial class Module1
 		{
 			num = 0;
 		}
-		bool result = (byte)num != 0;
-		return result;
+		return (byte)num != 0;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -2347,8 +2342,7 @@ internal partial class Module1
 		{
 			num = 0;
 		}
-		bool result = (byte)num != 0;
-		return result;
+		return (byte)num != 0;
 	}
 
 	/// <summary>
@@ -2380,8 +2374,7 @@ internal partial class Module1
 
 	internal unsafe static byte* ParcelData(Parcel* self)
 	{
-		byte* result = (byte*)*(int*)((IntPtr)self + 4).ToPointer();
-		return result;
+		return (byte*)*(int*)((IntPtr)self + 4).ToPointer();
 	}
 
 	/// <summary>
@@ -2399,8 +2392,7 @@ internal partial class Module1
 		{
 			size = *(int*)((IntPtr)self + 16).ToPointer();
 		}
-		uint result = (uint)size;
-		return result;
+		return (uint)size;
 	}
 
 	/// <summary>
@@ -2409,20 +2401,17 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static uint ParcelDataAvail(Parcel* self)
 	{
-		uint result = ParcelDataSize(self) - ParcelDataPosition(self);
-		return result;
+		return ParcelDataSize(self) - ParcelDataPosition(self);
 	}
 
 	internal unsafe static uint ParcelDataPosition(Parcel* self)
 	{
-		uint result = (uint)(*(int*)((IntPtr)self + 16).ToPointer());
-		return result;
+		return (uint)(*(int*)((IntPtr)self + 16).ToPointer());
 	}
 
 	internal unsafe static uint ParcelDataCapacity(Parcel* self)
 	{
-		uint result = (uint)(*(int*)((IntPtr)self + 12).ToPointer());
-		return result;
+		return (uint)(*(int*)((IntPtr)self + 12).ToPointer());
 	}
 
 	/// <summary>
@@ -2435,8 +2424,7 @@ internal partial class Module1
 		{
 			*(int*)((IntPtr)self + 8).ToPointer() = (int)size;
 		}
-		uint result = err;
-		return result;
+		return err;
 	}
 
 	/// <summary>
@@ -2481,8 +2469,7 @@ internal partial class Module1
 			*(int*)((IntPtr)self + 8).ToPointer() = (int)len;
 			*(sbyte*)((IntPtr)self + 36).ToPointer() = 0;
 		}
-		uint result = err;
-		return result;
+		return err;
 	}
 
 	/// <summary>
@@ -2497,8 +2484,7 @@ internal partial class Module1
 		{
 			*(sbyte*)((IntPtr)self + 38).ToPointer() = 0;
 		}
-		bool result = flag;
-		return result;
+		return flag;
 	}
 
 	internal unsafe static void ParcelRestoreAllowFds(Parcel* self, [MarshalAs(UnmanagedType.U1)] bool lastValue)
@@ -2517,26 +2503,22 @@ internal partial class Module1
 		{
 			ParcelScanForFds(self);
 		}
-		bool result = *(byte*)((IntPtr)self + 37).ToPointer() != 0;
-		return result;
+		return *(byte*)((IntPtr)self + 37).ToPointer() != 0;
 	}
 
 	internal unsafe static uint* ParcelObjects(Parcel* self)
 	{
-		uint* result = (uint*)*(int*)((IntPtr)self + 20).ToPointer();
-		return result;
+		return (uint*)*(int*)((IntPtr)self + 20).ToPointer();
 	}
 
 	internal unsafe static uint ParcelObjectsCount(Parcel* self)
 	{
-		uint result = (uint)(*(int*)((IntPtr)self + 24).ToPointer());
-		return result;
+		return (uint)(*(int*)((IntPtr)self + 24).ToPointer());
 	}
 
 	internal unsafe static uint ParcelErrorCheck(Parcel* self)
 	{
-		uint result = (uint)(*(int*)self);
-		return result;
+		return (uint)(*(int*)self);
 	}
 
 	internal unsafe static void ParcelSetError(Parcel* self, uint err)
@@ -2555,8 +2537,7 @@ internal partial class Module1
 		{
 			*(int*)((IntPtr)self + 8).ToPointer() = *(int*)((IntPtr)self + 16).ToPointer();
 		}
-		uint result = 0u;
-		return result;
+		return 0u;
 	}
 
 	/// <summary>
@@ -2628,26 +2609,22 @@ internal partial class Module1
 
 	internal unsafe static uint ParcelWriteInt32(Parcel* self, int val)
 	{
-		uint result = WriteAlignedInt32(self, val);
-		return result;
+		return WriteAlignedInt32(self, val);
 	}
 
 	internal unsafe static uint ParcelWriteInt64(Parcel* self, long val)
 	{
-		uint result = WriteAlignedInt64(self, val);
-		return result;
+		return WriteAlignedInt64(self, val);
 	}
 
 	internal unsafe static uint ParcelWriteFloat(Parcel* self, float val)
 	{
-		uint result = WriteAlignedFloat(self, val);
-		return result;
+		return WriteAlignedFloat(self, val);
 	}
 
 	internal unsafe static uint ParcelWriteDouble(Parcel* self, double val)
 	{
-		uint result = WriteAlignedDouble(self, val);
-		return result;
+		return WriteAlignedDouble(self, val);
 	}
 
 	/// <summary>
@@ -2656,8 +2633,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static uint ParcelWriteIntPtr(Parcel* self, int val)
 	{
-		uint result = WriteAlignedInt32(self, val);
-		return result;
+		return WriteAlignedInt32(self, val);
 	}
 
 	/// <summary>
@@ -2718,62 +2694,52 @@ internal partial class Module1
 
 	internal unsafe static uint ParcelReadInt32(Parcel* self, int* pArg)
 	{
-		uint result = ReadAlignedInt32(self, pArg);
-		return result;
+		return ReadAlignedInt32(self, pArg);
 	}
 
 	internal unsafe static int ParcelReadInt32(Parcel* self)
 	{
-		int result = ReadAlignedInt32(self);
-		return result;
+		return ReadAlignedInt32(self);
 	}
 
 	internal unsafe static uint ParcelReadInt64(Parcel* self, long* pArg)
 	{
-		uint result = ReadAlignedInt64(self, pArg);
-		return result;
+		return ReadAlignedInt64(self, pArg);
 	}
 
 	internal unsafe static long ParcelReadInt64(Parcel* self)
 	{
-		long result = ReadAlignedInt64(self);
-		return result;
+		return ReadAlignedInt64(self);
 	}
 
 	internal unsafe static uint ParcelReadFloat(Parcel* self, float* pArg)
 	{
-		uint result = ReadAlignedFloat(self, pArg);
-		return result;
+		return ReadAlignedFloat(self, pArg);
 	}
 
 	internal unsafe static float ParcelReadFloat(Parcel* self)
 	{
-		float result = ReadAlignedFloat(self);
-		return result;
+		return ReadAlignedFloat(self);
 	}
 
 	internal unsafe static uint ParcelReadDouble(Parcel* self, double* pArg)
 	{
-		uint result = ReadAlignedDouble(self, pArg);
-		return result;
+		return ReadAlignedDouble(self, pArg);
 	}
 
 	internal unsafe static double ParcelReadDouble(Parcel* self)
 	{
-		double result = ReadAlignedDouble(self);
-		return result;
+		return ReadAlignedDouble(self);
 	}
 
 	internal unsafe static uint ParcelReadIntPtr(Parcel* self, int* pArg)
 	{
-		uint result = ReadAlignedInt32(self, pArg);
-		return result;
+		return ReadAlignedInt32(self, pArg);
 	}
 
 	internal unsafe static int ParcelReadIntPtr(Parcel* self)
 	{
-		int result = ReadAlignedInt32(self);
-		return result;
+		return ReadAlignedInt32(self);
 	}
 
 	/// <summary>
@@ -2831,8 +2797,7 @@ internal partial class Module1
 
 	internal unsafe static byte* ParcelIpcData(Parcel* self)
 	{
-		byte* result = (byte*)*(int*)((IntPtr)self + 4).ToPointer();
-		return result;
+		return (byte*)*(int*)((IntPtr)self + 4).ToPointer();
 	}
 
 	internal unsafe static uint ParcelIpcDataSize(Parcel* self)
@@ -2846,20 +2811,17 @@ internal partial class Module1
 		{
 			size = *(int*)((IntPtr)self + 16).ToPointer();
 		}
-		uint result = (uint)size;
-		return result;
+		return (uint)size;
 	}
 
 	internal unsafe static uint* ParcelIpcObjects(Parcel* self)
 	{
-		uint* result = (uint*)*(int*)((IntPtr)self + 20).ToPointer();
-		return result;
+		return (uint*)*(int*)((IntPtr)self + 20).ToPointer();
 	}
 
 	internal unsafe static uint ParcelIpcObjectsCount(Parcel* self)
 	{
-		uint result = (uint)(*(int*)((IntPtr)self + 24).ToPointer());
-		return result;
+		return (uint)(*(int*)((IntPtr)self + 24).ToPointer());
 	}
 
 	internal unsafe static void ParcelReleaseObjects(Parcel* self)
@@ -2902,8 +2864,7 @@ internal partial class Module1
 		{
 			err = ParcelContinueWrite(self, newSize);
 		}
-		uint result = err;
-		return result;
+		return err;
 	}
 
 	/// <summary>
@@ -3024,8 +2985,7 @@ internal partial class Module1
 
 	internal unsafe static int test(sbyte* arg, sbyte** output)
 	{
-		int result = 0;
-		return result;
+		return 0;
 	}
 
 	internal unsafe static void TreeDestroy(std.ig* self)
@@ -3138,8 +3098,7 @@ internal partial class Module1
 		{
 			num = 0;
 		}
-		bool result = (byte)num != 0;
-		return result;
+		return (byte)num != 0;
 	}
 
 	internal unsafe static std.pair* IteratorDeref(std._Tree.iterator* self)
@@ -3167,14 +3126,12 @@ internal partial class Module1
 		{
 			num = 0;
 		}
-		bool result = (byte)num != 0;
-		return result;
+		return (byte)num != 0;
 	}
 
 	internal unsafe static Node* ConstIteratorNode(std._Tree.const_iterator* self)
 	{
-		Node* result = (Node*)*(int*)((IntPtr)self + 4).ToPointer();
-		return result;
+		return (Node*)*(int*)((IntPtr)self + 4).ToPointer();
 	}
 
 	internal unsafe static std.pair* PairConstruct(std.pair* self, char** _Val1, char** _Val2)
@@ -3221,8 +3178,7 @@ internal partial class Module1
 
 	internal unsafe static uint TreeSize(std._Tree* self)
 	{
-		uint result = (uint)(*(int*)((IntPtr)self + 28).ToPointer());
-		return result;
+		return (uint)(*(int*)((IntPtr)self + 28).ToPointer());
 	}
 
 	/// <summary>
@@ -3359,8 +3315,7 @@ internal partial class Module1
 
 	internal unsafe static uint TreeMaxSize(std._Tree* self)
 	{
-		uint result = AllocatorMaxSize((std.allocator*)((IntPtr)self + 20).ToPointer());
-		return result;
+		return AllocatorMaxSize((std.allocator*)((IntPtr)self + 20).ToPointer());
 	}
 
 	/// <summary>
@@ -3487,8 +3442,7 @@ internal partial class Module1
 		{
 			num = 0;
 		}
-		bool result = (byte)num != 0;
-		return result;
+		return (byte)num != 0;
 	}
 
 	/// <summary>
@@ -3587,8 +3541,7 @@ internal partial class Module1
 		{
 			maxSize = 1u;
 		}
-		uint result = maxSize;
-		return result;
+		return maxSize;
 	}
 
 	internal unsafe static void NodeAllocatorDestroy(std.ip* self, Node* _Ptr)
@@ -3731,8 +3684,7 @@ internal partial class Module1
 
 	internal static int MyCallback()
 	{
-		int result = 1;
-		return result;
+		return 1;
 	}
 
 	/// <summary>
